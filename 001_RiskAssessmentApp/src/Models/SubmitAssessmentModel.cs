@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+
+namespace RiskAssessmentApp.Models
+{
+    /// <summary>
+    /// Has no members, and its constructor does nothing.
+    /// </summary>
+    public class SubmitAssessmentModel
+    {
+        public SubmitAssessmentModel()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace RiskAssessmentApp.Models
+{
+    public class TemplateManagerRequestModel:BaseRequestModel 
+    {
+        public TemplateManagerRequestModel()
+        {
+        }
+    }
+}

@@ -1,0 +1,74 @@
+using System;
+using Acr.UserDialogs;
+using RiskAssessmentApp.ViewModels;
+using RiskAssessmentApp.Services;
+using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using RiskAssessmentApp.Models;
+
+namespace RiskAssessmentApp.Views
+{
+    public partial class HazardListPage : ContentPage
+    {
+        bool safeAreaSetInitially;
+        HazardListViewModel hazardListViewModel;
+        RiskAssessmentModel _riskAssessmentModel;
+
+        public HazardListPage(RiskAssessmentModel riskAssessmentModel)
+        {
+            try
+            {
+                InitializeComponent();
+                _riskAssessmentModel = riskAssessmentModel;
+                hazardListViewModel = new HazardListViewModel(this, riskAssessmentModel);
+                if (!safeAreaSetInitially)
+                {
+                    SetSafeAreaOnContentContainer();
+                    safeAreaSetInitially = true;
+                }
+                BindingContext = hazardListViewModel;
+                SizeChanged += OnSizeChanged;
+            }
+            catch (Exception ex)
+            {
+                UserDialogs.Instance.Alert(ex.Message);
+            }
+        }
+
+        protected override async void OnAppearing()
+        {
+            base.OnAppearing();
+            DependencyService.Get<Interfaces.IStatusBarStyleManager>().SetWhiteTheme();
+        }
+
+        void SetSafeAreaOnContentContainer()
+        {
+            try
+            {
+                if (Device.RuntimePlatform == "iOS")
+                {
+
+                    Thickness safeAreaInsets = Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.SafeAreaInsets(this.On<Xamarin.Forms.PlatformConfiguration.iOS>());
+                    safeAreaInsets.Top += 20;
+                    Content.Margin = safeAreaInsets;
+                }
+            }
+            catch(Exception msg)
+            {
+                Console.WriteLine("Error -" + msg.Message);
+            }
+        }
+
+        public void OnSizeChanged(object sender, EventArgs e)
+        {
+            try
+            {
+                bgImage.Source = ManageBackground.GetBackgroundImage(Height, Width);
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("Error - " + ex.Message);
+            }
+        }
+    }
+}

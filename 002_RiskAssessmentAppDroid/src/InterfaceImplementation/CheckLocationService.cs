@@ -1,0 +1,40 @@
+using RiskAssessmentApp.Interfaces;
+using System;
+using System.Threading.Tasks;
+using Android.Locations;
+using Android.Content.PM;
+using static Android.Manifest;
+using Android;
+using Android.Content;
+using RiskAssessmentApp.Droid.InterfaceImplementation;
+using Plugin.CurrentActivity;
+using Android.Runtime;
+
+[assembly: Xamarin.Forms.Dependency(typeof(CheckLocationService))]
+namespace RiskAssessmentApp.Droid.InterfaceImplementation
+{
+    public class CheckLocationService : ICheckLocationService
+    {
+        public async Task<bool> checkLocation()
+        {
+            try
+            {
+                bool isLocationPermiisionRequired = false;
+
+                var myActivity =  CrossCurrentActivity.Current.Activity;
+                if (myActivity.ShouldShowRequestPermissionRationale(Android.Manifest.Permission.AccessCoarseLocation) ||
+                    myActivity.ShouldShowRequestPermissionRationale(Android.Manifest.Permission.AccessFineLocation))
+                {
+                    isLocationPermiisionRequired = true;
+                }
+                return isLocationPermiisionRequired;
+            }
+            catch (Exception exception)
+            {
+
+                Console.WriteLine(exception.Message);
+                return false;
+            }
+        }
+    }
+}

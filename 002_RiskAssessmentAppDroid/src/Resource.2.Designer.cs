@@ -1,0 +1,21 @@
+#pragma warning disable 1591
+
+// ReSharper disable once CheckNamespace
+namespace RiskAssessmentApp.Droid {
+	[global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.1.0.5")]
+	public partial class Resource {
+        public partial class Style
+        {
+            static Style()
+            {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+
+            private Style()
+            {
+            }
+        }
+	}
+}
+
+#pragma warning restore 1591
