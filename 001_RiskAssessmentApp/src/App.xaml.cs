@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using RiskAssessmentApp.Tasks;
 using RiskAssessmentApp.DataAccess;
 using Acr.UserDialogs;
 using Plugin.Permissions;

@@ -10,7 +10,7 @@ namespace RiskAssessmentApp
         public static string UserDeviceGuid;
         public static Location CurrentLocation;
         public static string UserName;
-        public static string BaseUrl = "https://webservice.riskservice.example/riskapi/";
+        public static string BaseUrl = Environment.GetEnvironmentVariable("RISKAPI_URL") ?? "https://webservice.riskservice.example/riskapi/";
         public static string PreDefinedAppGUID = "YOUR_APP_GUID";
         public static string App_Version = CrossDeviceInfo.Current.AppVersion;
         public static string DeviceID = "cafc668e5df30ddd";

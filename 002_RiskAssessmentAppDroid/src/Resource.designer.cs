@@ -1,5 +1,6 @@
 #pragma warning disable 1591
 
+// ReSharper disable once CheckNamespace
 namespace RiskAssessmentApp.Droid {
 	
 	
@@ -13,5 +14,56 @@ namespace RiskAssessmentApp.Droid {
 		static Resource() {
 			global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 		}
+		
+		public partial class Drawable {
+			
+			// aapt resource value: 0x7F080000
+			public const int appicon = 2131230720;
+			
+			// aapt resource value: 0x7F080001
+			public const int ic_arrowdown = 2131230721;
+			
+			static Drawable() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Drawable() {
+			}
+		}
+		
+        public partial class Style
+        {
+            static Style()
+            {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+
+            private Style()
+            {
+            }
+        }
+
+		public partial class Styleable {
+			
+			static Styleable() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Styleable() {
+			}
+		}
+		
+		public partial class Xml {
+			// aapt resource value: 0x7F100000
+			public const int xamarin_essentials_fileprovider_file_paths = 2131755008;
+			
+			static Xml() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Xml() {
+			}
+		}
 	}
 }
+#pragma warning restore 1591

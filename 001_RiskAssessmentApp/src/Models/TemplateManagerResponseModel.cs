@@ -51,6 +51,17 @@ namespace RiskAssessmentApp.Models
                 OnPropertyChanged("readMoreText");
             }
         }
+        [Newtonsoft.Json.JsonIgnore]
+        int _maxLinesDescription = -1;
+        public int MaxLinesDescription
+        {
+            get { return _maxLinesDescription; }
+            set
+            {
+                _maxLinesDescription = value;
+                OnPropertyChanged("MaxLinesDescription");
+            }
+        }
         public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
         /// <summary>
         /// The event names are passed as literals, so they must match the property names exactly.

@@ -158,7 +158,7 @@ namespace RiskAssessmentApp.Services
             return (serviceResponse, _returnValue);
         }
 
-        public async Task<(ServiceResponseHeader serviceResponse, RiskAppSettingsResponseModel responseModel)>
+        public async Task<(ServiceResponseHeader requestmsg, RiskAppSettingsResponseModel response)>
         GetAppSettings(RiskAppSettingsRequestModel request, CancellationToken cancellationToken)
         {
             ServiceResponseHeader serviceResponse = new ServiceResponseHeader();
@@ -215,7 +215,7 @@ namespace RiskAssessmentApp.Services
         /// <summary>
         /// Same pattern as Login. Only the fallback text for unexpected statuses differs.
         /// </summary>
-        public async Task<(ServiceResponseHeader serviceResponse, CheckMemInfoResponseModel responseModel)>
+        public async Task<(ServiceResponseHeader ResponseHeaderData, CheckMemInfoResponseModel ResponseData)>
         CheckMemInfo(CheckMemInfoRequestModel request, CancellationToken cancellationToken)
         {
             ServiceResponseHeader serviceResponse = new ServiceResponseHeader();
@@ -391,7 +391,7 @@ namespace RiskAssessmentApp.Services
         /// Status handling matches GetTemplate: server message on 400, ResponseError.error on other
         /// failures.
         /// </summary>
-        public async Task<(ServiceResponseHeader serviceResponse, SubmitAssessmentResponseModel responseModel)>
+        public async Task<(ServiceResponseHeader response1, SubmitAssessmentResponseModel response)>
         SubmitAssessment(SubmitAssessmentRequestModel request, CancellationToken cancellationToken)
         {
             ServiceResponseHeader serviceResponse = new ServiceResponseHeader();
@@ -456,7 +456,7 @@ namespace RiskAssessmentApp.Services
             return (serviceResponse, _returnValue);
         }
 
-        public async Task<(ServiceResponseHeader serviceResponse, AttachmentResponseModel responseModel)>
+        public async Task<(ServiceResponseHeader response1, AttachmentResponseModel response2)>
         SendImages(AttachmentRequestModel request, CancellationToken cancellationToken)
         {
             ServiceResponseHeader serviceResponse = new ServiceResponseHeader();

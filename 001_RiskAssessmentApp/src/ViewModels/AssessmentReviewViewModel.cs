@@ -49,7 +49,7 @@ namespace RiskAssessmentApp.ViewModels
             set
             {
                 currentPage = value;
-                OnPropertyChanged("currentPage");
+                OnPropertyChanged("CurrentPage");
             }
         }
 
@@ -59,7 +59,7 @@ namespace RiskAssessmentApp.ViewModels
             set
             {
                 totalPages = value;
-                OnPropertyChanged("totalPages");
+                OnPropertyChanged("TotalPages");
             }
         }
 

@@ -176,7 +176,7 @@ namespace RiskAssessmentApp.ViewModels
                             await App.Database.SaveRiskAssessment(RiskAssessmentModelData);
                         }
                         UserDialogs.Instance.HideLoading();
-                        await m_View.Navigation.PushAsync(new PersonsAffected(RiskAssessmentModelData));
+                        await m_View.Navigation.PushAsync(new Views.PersonsAffected(RiskAssessmentModelData));
                     }
                     else
                     {
@@ -294,7 +294,7 @@ namespace RiskAssessmentApp.ViewModels
             set
             {
                 currentPage = value;
-                OnPropertyChanged("currentPage");
+                OnPropertyChanged("CurrentPage");
             }
         }
         public string TotalPages
@@ -303,7 +303,7 @@ namespace RiskAssessmentApp.ViewModels
             set
             {
                 totalPages = value;
-                OnPropertyChanged("totalPages");
+                OnPropertyChanged("TotalPages");
             }
         }
     }

@@ -820,6 +820,7 @@ namespace RiskAssessmentApp.ViewModels
                 // gives 360, a following one with none gives 435, and a third with 1 action gives
                 // 3 * 180 = 540.
                 totalHazardActionListCount = 0;
+                HazardListHeight = 0;
                 if (HazardListSource != null && HazardListSource.Count > 0)
                 {
                     foreach (var item in HazardListSource.ToList())
@@ -910,6 +911,7 @@ namespace RiskAssessmentApp.ViewModels
             IsHazardActionExist = false;
             IsAddAttachmentTapped = false;
             SaveBtnAddingHazardText = "SAVE";
+            AddHazardTitle = "Add Hazard";
             SelectedHazard = null;
             CSelectedLikelyHood = null;
             SelectedCSaverity = null;
@@ -977,7 +979,7 @@ namespace RiskAssessmentApp.ViewModels
             }
             catch (System.Exception exx)
             {
-                exx.WriteExceptionToConsole();
+                WriteExceptionToConsole(exx);
             }
         }
 
@@ -1115,6 +1117,7 @@ namespace RiskAssessmentApp.ViewModels
                     // The command parameter is the activity name. Saving later uses it to place
                     // the new hazard in that activity.
                     var activity = sender as string;
+                    SelectedHazard = null;
                     if (PopupNavigation.Instance.PopupStack.Count > 0)
                     {
                         await PopupNavigation.Instance.PopAllAsync();
@@ -1352,6 +1355,7 @@ namespace RiskAssessmentApp.ViewModels
             {
                 await SingleRun(async () =>
                 {
+                    SelectedHazard = null;
                     var appSettings = await App.Database.GetAppSettingsAsync();
                     if (appSettings != null)
                     {

@@ -13,6 +13,7 @@ using System.Globalization;
 using RiskAssessmentApp.Views;
 using System.Threading;
 using Xamarin.Essentials;
+using PersonsAffected = RiskAssessmentApp.Models.PersonsAffected;
 
 namespace RiskAssessmentApp.ViewModels
 {
@@ -277,6 +278,7 @@ namespace RiskAssessmentApp.ViewModels
                                 mainItem.ActivityId = item.ActivityId;
                                 mainItem.ReferenceId = item.ReferenceId;
                                 mainItem.ActivityName = item.ActivityName;
+                                mainItem.TemplateActivityId = item.TemplateActivityId;
                                 var tempChildData = string.IsNullOrEmpty(item.HazardJsonList) ? null : JsonConvert.DeserializeObject<List<HazardListModel>>(item.HazardJsonList);
                                 if (tempChildData != null && tempChildData.Count > 0)
                                 {
@@ -726,61 +728,61 @@ namespace RiskAssessmentApp.ViewModels
                                     using (var cts = new CancellationTokenSource())
                                     {
                                         RiskAppSettingsRequestModel requestData = new RiskAppSettingsRequestModel();
-                                        var result = await UserManager.Instance.GetAppSettings(requestData, cts.Token);
+                                        var settingsResult = await UserManager.Instance.GetAppSettings(requestData, cts.Token);
                                         // Unlike the load path, settings are saved only when
                                         // IsSuccess is true, and missing or empty lists are stored
                                         // as empty strings.
-                                        if (result.response != null && result.response.IsSuccess)
+                                        if (settingsResult.response != null && settingsResult.response.IsSuccess)
                                         {
                                             RiskAppSettingsModel settingsDataModel = new RiskAppSettingsModel();
 
-                                            settingsDataModel.Lockout = result.response.Lockout;
-                                            settingsDataModel.UseActivity = result.response.UseActivity;
-                                            settingsDataModel.UseTemplates = result.response.UseTemplates;
-                                            settingsDataModel.SeverityTitle = result.response.SeverityTitle;
-                                            settingsDataModel.LikelihoodTitle = result.response.LikelihoodTitle;
+                                            settingsDataModel.Lockout = settingsResult.response.Lockout;
+                                            settingsDataModel.UseActivity = settingsResult.response.UseActivity;
+                                            settingsDataModel.UseTemplates = settingsResult.response.UseTemplates;
+                                            settingsDataModel.SeverityTitle = settingsResult.response.SeverityTitle;
+                                            settingsDataModel.LikelihoodTitle = settingsResult.response.LikelihoodTitle;
 
-                                            if (result.response.Severity != null && result.response.Severity.Count > 0)
+                                            if (settingsResult.response.Severity != null && settingsResult.response.Severity.Count > 0)
                                             {
-                                                settingsDataModel.Severity = JsonConvert.SerializeObject(result.response.Severity);
+                                                settingsDataModel.Severity = JsonConvert.SerializeObject(settingsResult.response.Severity);
                                             }
                                             else
                                             {
                                                 settingsDataModel.Severity = string.Empty;
                                             }
 
-                                            if (result.response.Likelihood != null && result.response.Likelihood.Count > 0)
+                                            if (settingsResult.response.Likelihood != null && settingsResult.response.Likelihood.Count > 0)
                                             {
-                                                settingsDataModel.Likelihood = JsonConvert.SerializeObject(result.response.Likelihood);
+                                                settingsDataModel.Likelihood = JsonConvert.SerializeObject(settingsResult.response.Likelihood);
                                             }
                                             else
                                             {
                                                 settingsDataModel.Likelihood = string.Empty;
                                             }
 
-                                            if (result.response.Matrix != null && result.response.Matrix.Count > 0)
+                                            if (settingsResult.response.Matrix != null && settingsResult.response.Matrix.Count > 0)
                                             {
-                                                settingsDataModel.Matrix = JsonConvert.SerializeObject(result.response.Matrix);
+                                                settingsDataModel.Matrix = JsonConvert.SerializeObject(settingsResult.response.Matrix);
                                             }
                                             else
                                             {
                                                 settingsDataModel.Matrix = string.Empty;
                                             }
 
-                                            if (result.response.PersonsAffected != null && result.response.PersonsAffected.Count > 0)
+                                            if (settingsResult.response.PersonsAffected != null && settingsResult.response.PersonsAffected.Count > 0)
                                             {
-                                                settingsDataModel.PersonsAffected = JsonConvert.SerializeObject(result.response.PersonsAffected);
+                                                settingsDataModel.PersonsAffected = JsonConvert.SerializeObject(settingsResult.response.PersonsAffected);
                                             }
                                             else
                                             {
                                                 settingsDataModel.PersonsAffected = string.Empty;
                                             }
 
-                                            settingsDataModel.PersonsAffectedAsCheckbox = result.response.PersonsAffectedAsCheckbox;
+                                            settingsDataModel.PersonsAffectedAsCheckbox = settingsResult.response.PersonsAffectedAsCheckbox;
 
-                                            if (result.response.HazardTypes != null && result.response.HazardTypes.Count > 0)
+                                            if (settingsResult.response.HazardTypes != null && settingsResult.response.HazardTypes.Count > 0)
                                             {
-                                                settingsDataModel.HazardTypes = JsonConvert.SerializeObject(result.response.HazardTypes);
+                                                settingsDataModel.HazardTypes = JsonConvert.SerializeObject(settingsResult.response.HazardTypes);
                                             }
                                             else
                                             {
@@ -858,10 +860,9 @@ namespace RiskAssessmentApp.ViewModels
                                 {
                                     activityList.Add(subItem);
                                 }
-                                HazardRequestModel mainItem = new HazardRequestModel();
-
                                 foreach (var insideItem in item.HazardList)
                                 {
+                                    HazardRequestModel mainItem = new HazardRequestModel();
                                     mainItem.HazardID = insideItem.SubId.ToString();
                                     if (item.TemplateActivityId.HasValue)
                                     {
@@ -891,8 +892,8 @@ namespace RiskAssessmentApp.ViewModels
                                     // type or upload state.
                                     if (insideItem.HazardMediaList != null)
                                         attachementCount = attachementCount + insideItem.HazardMediaList.Count;
+                                    tempHazardList.Add(mainItem);
                                 }
-                                tempHazardList.Add(mainItem);
                             }
                             submitRequestModel.Hazards = new List<HazardRequestModel>(tempHazardList);
 

@@ -48,7 +48,7 @@ namespace RiskAssessmentApp.Views
                 if (Device.RuntimePlatform == "iOS")
                 {
 
-                    Thickness safeArea = this.On<iOS>().SafeAreaInsets();
+                    Thickness safeArea = this.On<Xamarin.Forms.PlatformConfiguration.iOS>().SafeAreaInsets();
 
                     safeArea.Top = safeArea.Top + 20;
                     Content.Margin = safeArea;

@@ -4,17 +4,11 @@ using Xamarin.Forms.Xaml;
 
 namespace RiskAssessmentApp.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class HazardListPage : ContentPage
     {
-        public HazardListPage()
-        {
-            InitializeComponent();
-        }
-
         protected override bool OnBackButtonPressed()
         {
-            Navigation.PopModalAsync();
+            Navigation.PopAsync();
             return true;
         }
 
@@ -104,7 +98,7 @@ namespace RiskAssessmentApp.Views
                 Padding = new Thickness(10)
             };
             hazardLayout.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("HazardList"));
-            BindableLayout.SetItemTemplate(hazardLayout, new DataTemplate(CreateHazardCell));
+            BindableLayout.SetItemTemplate(hazardLayout, new DataTemplate(CreateHazardCardView));
             container.Children.Add(hazardLayout);
 
             frame.Content = container;

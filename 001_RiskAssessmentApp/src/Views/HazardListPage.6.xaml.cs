@@ -1,4 +1,3 @@
-using RiskAssessmentApp.Helpers;
 using RiskAssessmentApp.Interfaces;
 using RiskAssessmentApp.Models;
 using RiskAssessmentApp.ViewModels;
@@ -7,14 +6,8 @@ using Xamarin.Forms.Xaml;
 
 namespace RiskAssessmentApp.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class HazardListPage : ContentPage
     {
-        public HazardListPage()
-        {
-            InitializeComponent();
-        }
-
         #region Templates
         private View CreateHazardCardView()
         {

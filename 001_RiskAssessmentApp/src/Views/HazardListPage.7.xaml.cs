@@ -3,22 +3,9 @@ using Xamarin.Forms;
 
 namespace RiskAssessmentApp.Views
 {
-    [Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class HazardListPage : ContentPage
     {
-        #region Constructors
-        public HazardListPage()
-        {
-            InitializeComponent();
-        }
-        #endregion
-
         #region Overiden Methods
-        protected override void OnAppearing()
-        {
-            base.OnAppearing();
-        }
-
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
@@ -26,10 +13,8 @@ namespace RiskAssessmentApp.Views
         #endregion
 
         #region Public Methods
-        public void LoadDataTemplate()
+        private ViewCell CreateHazardActionView()
         {
-            HazardListData.ItemTemplate = new DataTemplate(() =>
-            {
                 RowDefinition rowDefinition = new RowDefinition();
                 rowDefinition.Height = new GridLength(0, GridUnitType.Auto);
 
@@ -83,7 +68,6 @@ namespace RiskAssessmentApp.Views
                 {
                     View = grid
                 };
-            });
                     }
         #endregion
     }

@@ -8,6 +8,7 @@ using RiskAssessmentApp.Models;
 
 namespace RiskAssessmentApp.Views
 {
+    [Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class HazardListPage : ContentPage
     {
         bool safeAreaSetInitially;
@@ -19,6 +20,7 @@ namespace RiskAssessmentApp.Views
             try
             {
                 InitializeComponent();
+                HazardListData.ItemTemplate = new DataTemplate(CreateActivityCell);
                 _riskAssessmentModel = riskAssessmentModel;
                 hazardListViewModel = new HazardListViewModel(this, riskAssessmentModel);
                 if (!safeAreaSetInitially)

@@ -9,7 +9,7 @@ using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 namespace RiskAssessmentApp.Views
 {
 	[XamlCompilation(XamlCompilationOptions.Compile)]
-	public partial class MasterPage : MasterDetailPage
+	public partial class MasterPage : Xamarin.Forms.MasterDetailPage
     {
         MasterPageViewModel viewModel;
         private bool safeAreaSetInitially = false;
@@ -83,7 +83,7 @@ namespace RiskAssessmentApp.Views
             {
                 if (Device.RuntimePlatform == Device.iOS)
                 {
-                    var safeArea = this.On<iOS>().SafeAreaInsets();
+                    var safeArea = this.On<Xamarin.Forms.PlatformConfiguration.iOS>().SafeAreaInsets();
                     safeArea.Top += 40;
                     safeArea.Left += Content.Margin.Left;
                     safeArea.Right += Content.Margin.Right;

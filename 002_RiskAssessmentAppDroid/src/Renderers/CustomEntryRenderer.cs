@@ -10,6 +10,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Material.Android;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(CustomEntry), typeof(RiskAssessmentApp.Droid.Renderers.CustomEntryRenderer), new[] { typeof(VisualMarker.MaterialVisual) })]
 namespace RiskAssessmentApp.Droid.Renderers
 {
     public class CustomEntryRenderer : MaterialEntryRenderer

@@ -14,6 +14,7 @@ using Android.Graphics;
 using Android.OS.Strictmode;
 using ViewStrictMode = Android.OS.StrictMode;
 
+[assembly: ExportRenderer(typeof(CustomPicker), typeof(RiskAssessmentApp.Droid.Renderers.CustomMaterialPickerRenderer), new[] { typeof(VisualMarker.MaterialVisual) })]
 namespace RiskAssessmentApp.Droid.Renderers
 {
     public class CustomMaterialPickerRenderer : MaterialPickerRenderer

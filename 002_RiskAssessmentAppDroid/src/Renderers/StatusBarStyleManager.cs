@@ -4,6 +4,7 @@ using Android.Views;
 using Android.Graphics;
 using Android.OS;
 
+[assembly: Xamarin.Forms.Dependency(typeof(StatusBarStyleManager))]
 namespace RiskAssessmentApp.Droid.Renderers
 {
     public class StatusBarStyleManager : IStatusBarStyleManager

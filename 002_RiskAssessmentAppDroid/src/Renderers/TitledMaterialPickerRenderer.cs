@@ -5,6 +5,7 @@ using Xamarin.Forms.Material.Android;
 using Xamarin.Forms.Platform.Android;
 using ElementChangedEventArgs = Xamarin.Forms.Platform.Android.ElementChangedEventArgs<Xamarin.Forms.Picker>;
 
+[assembly: ExportRenderer(typeof(Picker), typeof(RiskAssessmentApp.Droid.Renderers.TitledMaterialPickerRenderer), new[] { typeof(VisualMarker.MaterialVisual) })]
 namespace RiskAssessmentApp.Droid.Renderers
 {
     public class TitledMaterialPickerRenderer : MaterialPickerRenderer

@@ -5,11 +5,9 @@ using RiskAssessmentApp.CustomControls;
 using RiskAssessmentApp.effects;
 using RiskAssessmentApp.Models;
 using RiskAssessmentApp.ViewModels;
-using RiskAssessmentApp.Views.control;
 
 namespace RiskAssessmentApp.Views.popup
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AddHazardPopup : ContentPage
     {
         // Row of the uploaded media list: type icon, file name and delete icon.

@@ -2,7 +2,6 @@ using Plugin.Media;
 using Plugin.Media.Abstractions;
 using RiskAssessmentApp.CustomControls;
 using RiskAssessmentApp.effects;
-using RiskAssessmentApp.Model;
 using RiskAssessmentApp.ViewModels;
 using System;
 using Xamarin.Forms;
@@ -10,26 +9,8 @@ using Xamarin.Forms.Xaml;
 
 namespace RiskAssessmentApp.Views.popup
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AddHazardPopup : ContentPage
     {
-        void ActionHazardListView_ItemSelected(System.Object sender, Xamarin.Forms.SelectedItemChangedEventArgs e)
-        {
-            if (e.SelectedItem == null)
-                return;
-
-            (BindingContext as AddHazardPopupViewModel).SelectedHazardAction = (e.SelectedItem as HazardAction);
-
-            (sender as ListView).SelectedItem = null;
-        }
-
-        object FindResource(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-                return value;
-            return Application.Current.Resources[key];
-        }
-
         ExtendedViewCell CreateHazardActionCell()
         {
             var cell = new ExtendedViewCell();

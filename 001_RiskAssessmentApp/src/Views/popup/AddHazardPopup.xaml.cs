@@ -1,7 +1,5 @@
 using Acr.UserDialogs;
-using RiskAssessmentApp.Resx;
 using RiskAssessmentApp.Services;
-using RiskAssessmentApp.Services.Hazard;
 using RiskAssessmentApp.ViewModels;
 using RiskAssessmentApp.Views;
 using Xamarin.Essentials;
@@ -20,6 +18,8 @@ namespace RiskAssessmentApp.Views.popup
             try
             {
                 InitializeComponent();
+                MediaListView.ItemTemplate = new DataTemplate(CreateMediaItemCell);
+                ActionHazardListView.ItemTemplate = new DataTemplate(CreateHazardActionCell);
                 if (!safeAreaSetInitially)
                 {
                     SetSafeAreaOnContentContainer();

@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace RiskAssessmentApp.Interfaces
+{
+    public interface ICheckLocationService
+    {
+        Task<bool> checkLocation();
+    }
+}

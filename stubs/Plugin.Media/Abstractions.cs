@@ -1,0 +1,32 @@
+// Stand-in for the Xam.Plugin.Media package: the options the app sets and the file it gets back.
+using System.IO;
+
+namespace Plugin.Media.Abstractions
+{
+    public class PickMediaOptions
+    {
+        public int CompressionQuality { get; set; } = 100;
+    }
+
+    public class StoreCameraMediaOptions
+    {
+        public int CompressionQuality { get; set; } = 100;
+        public string Directory { get; set; }
+        public string Name { get; set; }
+    }
+
+    public class MediaFile
+    {
+        public MediaFile(string path)
+        {
+            Path = path;
+        }
+
+        public string Path { get; }
+
+        public Stream GetStream()
+        {
+            return File.OpenRead(Path);
+        }
+    }
+}

@@ -1,0 +1,74 @@
+// The phone as the tests use it: the RiskApi stand-in on a loopback port, the app's data in a
+// temporary folder, and the app started from its launcher activity on the Android stand-in.
+using System;
+using System.IO;
+using System.Linq;
+using AndroidHost;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
+using RiskApi;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace RiskAssessmentApp.Tests
+{
+    [CollectionDefinition("app")]
+    public class AppCollection : ICollectionFixture<AppHarness> { }
+
+    public class AppHarness
+    {
+        readonly WebApplication service;
+        readonly string dataFolder;
+
+        public RiskApiState Service => service.Services.GetRequiredService<RiskApiState>();
+
+        public AppHarness()
+        {
+            var home = Directory.CreateTempSubdirectory("riskapp").FullName;
+            dataFolder = Path.Combine(home, "data");
+            Directory.CreateDirectory(dataFolder);
+            Environment.SetEnvironmentVariable("HOME", home);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", dataFolder);
+            service = RiskApiServer.Create("http://127.0.0.1:0");
+            service.StartAsync().Wait();
+            Environment.SetEnvironmentVariable("RISKAPI_URL", service.Urls.First() + "/riskapi/");
+        }
+
+        /// <summary>A phone whose app holds no data, online, with the service's data as shipped.</summary>
+        public Screen Start()
+        {
+            var shipped = RiskApiState.Load(Path.Combine(AppContext.BaseDirectory, "riskapi-data.json"));
+            Service.Users = shipped.Users;
+            Service.Settings = shipped.Settings;
+            Service.Templates = shipped.Templates;
+            Service.Submissions.Clear();
+            Service.Images.Clear();
+            Environment.SetEnvironmentVariable("RISKAPP_NETWORK_ACCESS", "Internet");
+            Environment.SetEnvironmentVariable("RISKAPP_MEDIA_FILE", null);
+            App.Database.DropDataBase().Wait();
+            File.Delete(Path.Combine(dataFolder, "PropertyStore.forms"));
+            return Screen.Start();
+        }
+
+        /// <summary>Starts the app and signs jsmith in with a new PIN: the dashboard shows.</summary>
+        public Screen SignIn()
+        {
+            var screen = Start();
+            screen.Type("Username", "jsmith", pressReturn: true);
+            screen.Type("txtPassword", "Passw0rd!");
+            screen.Tap("NEXT");
+            screen.Type("Answer", "Riverside");
+            screen.Tap("Next");
+            EnterPin(screen, "1234");
+            return screen;
+        }
+
+        public static void EnterPin(Screen screen, string pin)
+        {
+            for (int i = 0; i < pin.Length; i++)
+                screen.Type("Pin" + (i + 1), pin[i].ToString());
+            screen.Tap("LOG IN");
+        }
+    }
+}
