@@ -39,6 +39,8 @@ namespace AndroidHost
             {
                 PopupNavigation.Instance.PopAllAsync(false);
                 UserDialogs.Instance.HideLoading();
+                foreach (var alert in UserDialogs.Instance.OpenAlerts.ToList())
+                    alert.Answer();
             });
             DeviceScreen.StartActivity(launcher);
             var screen = new Screen();

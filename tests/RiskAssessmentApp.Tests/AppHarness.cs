@@ -30,13 +30,14 @@ namespace RiskAssessmentApp.Tests
             Directory.CreateDirectory(dataFolder);
             Environment.SetEnvironmentVariable("HOME", home);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", dataFolder);
+            Environment.SetEnvironmentVariable("Logging__LogLevel__Default", "Warning");
             service = RiskApiServer.Create("http://127.0.0.1:0");
             service.StartAsync().Wait();
             Environment.SetEnvironmentVariable("RISKAPI_URL", service.Urls.First() + "/riskapi/");
         }
 
-        /// <summary>A phone whose app holds no data, online, with the service's data as shipped.</summary>
-        public Screen Start()
+        /// <summary>A phone whose app holds no data, online, with the service's data as shipped (settings changed as asked).</summary>
+        public Screen Start(Action<AppSettings> settings = null)
         {
             var shipped = RiskApiState.Load(Path.Combine(AppContext.BaseDirectory, "riskapi-data.json"));
             Service.Users = shipped.Users;
@@ -44,6 +45,7 @@ namespace RiskAssessmentApp.Tests
             Service.Templates = shipped.Templates;
             Service.Submissions.Clear();
             Service.Images.Clear();
+            settings?.Invoke(Service.Settings);
             Environment.SetEnvironmentVariable("RISKAPP_NETWORK_ACCESS", "Internet");
             Environment.SetEnvironmentVariable("RISKAPP_MEDIA_FILE", null);
             App.Database.DropDataBase().Wait();
@@ -52,9 +54,9 @@ namespace RiskAssessmentApp.Tests
         }
 
         /// <summary>Starts the app and signs jsmith in with a new PIN: the dashboard shows.</summary>
-        public Screen SignIn()
+        public Screen SignIn(Action<AppSettings> settings = null)
         {
-            var screen = Start();
+            var screen = Start(settings);
             screen.Type("Username", "jsmith", pressReturn: true);
             screen.Type("txtPassword", "Passw0rd!");
             screen.Tap("NEXT");

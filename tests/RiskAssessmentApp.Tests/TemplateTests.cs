@@ -141,6 +141,7 @@ namespace RiskAssessmentApp.Tests
             Choose(screen, "Staff kitchen", "Download and Start the Assessment");
             Assert.Contains("Check Your Internet connection", screen.Text());
             Assert.Empty(App.Database.GetRiskAssessment().Result);
+            screen.Tap("OK");
         }
 
         [Fact]
@@ -152,6 +153,7 @@ namespace RiskAssessmentApp.Tests
             Assert.Contains("No template has the reference 'TPL-002'.", screen.Text());
             Assert.Empty(App.Database.GetTemplates().Result);
             Assert.Empty(App.Database.GetRiskAssessment().Result);
+            screen.Tap("OK");
         }
     }
 }
