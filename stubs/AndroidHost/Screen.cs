@@ -371,7 +371,7 @@ namespace AndroidHost
                     var placeholder = string.IsNullOrEmpty(input.Placeholder) ? "" : $" ({input.Placeholder})";
                     return $"[{(input is Editor ? "editor" : "entry")}{name}{placeholder}: \"{shown}\"]{disabled}";
                 case Button button:
-                    return $"[{button.Text ?? element.StyleId}]{disabled}";
+                    return $"[{button.Text ?? element.StyleId ?? Label(button)}]{disabled}";
                 case ImageButton _:
                 case Image _ when Tappable(element):
                     return $"[image {element.StyleId ?? Label(element)}]{disabled}";
@@ -415,7 +415,7 @@ namespace AndroidHost
                 case Label label:
                     return Clean(label.FormattedText != null ? string.Concat(label.FormattedText.Spans.Select(s => s.Text)) : label.Text);
                 case Button button:
-                    return Clean(button.Text);
+                    return Clean(button.Text) ?? (button.ImageSource as FileImageSource)?.File;
                 case Image image:
                     return (image.Source as FileImageSource)?.File;
                 case ImageButton imageButton:

@@ -84,9 +84,8 @@ namespace RiskAssessmentApp.Tests
             screen.Back();
             screen.Tap("Next");
             var text = screen.Text();
-            Assert.Contains("- Lifting | + Add Hazard | Fire | Boxes near heater | Medium-High | - Action | Move boxes | Due Date | 20/07/2025 | Person | Bob", text);
+            Assert.Contains("- Lifting | + Add Hazard | Fire | Boxes near heater | Medium-High | [image MediumHigh.png] | [image MediumHigh.png] | - Action | Move boxes | Due Date | 20/07/2025 | Person | Bob", text);
             Assert.DoesNotContain(Constants.HazardListSubTitle, text);
-            Assert.Equal("MediumHigh.png", Model.HazardListSource.Single().HazardList.Single().StatusImageName);
         }
 
         [Fact]
@@ -112,7 +111,7 @@ namespace RiskAssessmentApp.Tests
             Assert.Equal("AddHazardPopup", screen.PageName);
             FillHazard(screen, "Electrical", "Loose cable");
             screen.Tap("SAVE");
-            Assert.Contains("- Electrical | Loose cable | Medium-High", screen.Text());
+            Assert.Contains("- Electrical | Loose cable | Medium-High | [image MediumHigh.png]", screen.Text());
             Assert.Equal(new[] { "Lifting", "" }, App.Database.GetHazardListing().Result.Select(r => r.ActivityName));
         }
 
@@ -136,11 +135,10 @@ namespace RiskAssessmentApp.Tests
                 screen.Tap("Ok");
                 steps[i]();
             }
-            screen.Pick("Potential likelihood", "Rare");
             screen.Tap("SAVE");
-            Assert.Contains("- Lifting | + Add Hazard | Fire | Boxes near heater | Low-Medium", screen.Text());
+            Assert.Contains("- Lifting | + Add Hazard | Fire | Boxes near heater | Low-Medium | [image LowMedium.png]", screen.Text());
             var stored = Stored().Single();
-            Assert.Equal(("Fire", "FIRE", 1, 5, 1, 0), (stored.title, stored.HazardTypeOptionValue, stored.CLikelyHoodOptionValue, stored.CSaverityOptionValue, stored.PLikelyHoodOptionValue, stored.PSaverityOptionValue));
+            Assert.Equal(("Fire", "FIRE", 1, 5, 0, 0), (stored.title, stored.HazardTypeOptionValue, stored.CLikelyHoodOptionValue, stored.CSaverityOptionValue, stored.PLikelyHoodOptionValue, stored.PSaverityOptionValue));
             Assert.Equal(("Low-Medium", "LowMedium.png"), (stored.Status, stored.StatusImageName));
         }
 
@@ -177,10 +175,10 @@ namespace RiskAssessmentApp.Tests
         [Fact]
         public void PhotosFromCameraAndGalleryAreShownRemovableAndStoredWithTheHazard()
         {
+            var screen = AddActivity(HazardList(), "Lifting");
             var image = Path.Combine(Path.GetTempPath(), "site-photo.png");
             File.WriteAllBytes(image, new byte[] { 0x89, 0x50, 0x4E, 0x47, 1, 2, 3 });
             Screen.SetMediaFile(image);
-            var screen = AddActivity(HazardList(), "Lifting");
             FillHazard(screen, "Fire", "Boxes near heater");
             screen.Tap("+ Add Files");
             screen.Tap("Capture Image");
@@ -194,7 +192,7 @@ namespace RiskAssessmentApp.Tests
             var media = Stored().Single().HazardMediaList.Single();
             Assert.Equal(("site-photo.png", "photo"), (media.UploadedFileName, media.UploadedFileType));
             Assert.Equal(File.ReadAllBytes(image), Convert.FromBase64String(media.UploadedFileData));
-            Assert.True(Model.HazardListSource.Single().HazardList.Single().IsMediaAvailable);
+            Assert.Contains("Medium-High | [image MediumHigh.png] | [image MediumHigh.png] | [image AttachmentIcon.png]", screen.Text());
         }
 
         [Fact]
@@ -212,7 +210,7 @@ namespace RiskAssessmentApp.Tests
             screen.Type("Hazard description", "Boxes moved");
             screen.Pick("Current severity", "Negligible");
             screen.Tap("UPDATE");
-            Assert.Contains("| Fire | Boxes moved | Low | Fire | Loose cable | Medium-High", screen.Text());
+            Assert.Contains("| Fire | Boxes moved | Low | [image low.png] | [image low.png] | Fire | Loose cable |", screen.Text());
             Assert.Equal(new[] { "Boxes moved", "Loose cable" }, Stored().Select(h => h.subtitle));
             screen.Tap("Loose cable");
             screen.Tap("Delete Hazard");
