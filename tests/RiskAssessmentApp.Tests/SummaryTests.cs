@@ -165,16 +165,16 @@ namespace RiskAssessmentApp.Tests
             var sent = JObject.Parse(app.Service.Submissions["RA-000001"]);
             var hazards = (JArray)sent["Hazards"];
             Assert.Equal(new[] { "Overloaded extension leads under desks", "Trailing cables across the walkway", "Lifting boxes of paper to high shelves" }, hazards.Select(h => (string)h["Description"]));
-            Assert.Equal(2, (int)hazards[2]["ActivityId"]);
+            Assert.Equal(new[] { 1, 1, 2 }, hazards.Select(h => (int)h["ActivityId"]));
             Assert.Equal(new[] { 1, 0, 2 }, hazards.Select(h => ((JArray)h["RemedialActions"]).Count));
-            Assert.Equal(2, sent["Activities"].Count());
+            Assert.Equal(new[] { 1, 2 }, sent["Activities"].Select(a => (int)a["ActivityId"]));
             var image = Assert.Single(app.Service.Images);
             Assert.Equal(("RA-000001", photoHazard), (image.AssessmentReference, image.HazardId));
             screen.Tap("BACK TO HOME");
             Assert.Contains("1\nSubmitted Risk Assessments\n0\nUnsubmitted", screen.Text());
             Assert.DoesNotContain("Office workstation", screen.Text());
             Assert.Empty(App.Database.GetRiskAssessment().Result);
-            Assert.Equal(2, App.Database.GetHazardListing().Result.Last().TemplateActivityId);
+            Assert.Equal(new int?[] { 1, 2 }, App.Database.GetHazardListing().Result.Select(x => x.TemplateActivityId));
         }
 
         [Fact]

@@ -747,6 +747,7 @@ namespace RiskAssessmentApp.ViewModels
                             var record = new HazardMainModel();
                             record.MainId = item.MainId;
                             record.ActivityId = item.ActivityId;
+                            record.TemplateActivityId = item.TemplateActivityId;
                             record.ReferenceId = item.ReferenceId;
                             record.ActivityName = item.ActivityName;
                             // Each record stores its hazards as one JSON list. An empty or missing
