@@ -63,6 +63,7 @@ namespace RiskAssessmentApp.Tests
             screen.Type("Answer", "Riverside");
             screen.Tap("Next");
             EnterPin(screen, "1234");
+            Assert.DoesNotContain("(app error", screen.Text());
             return screen;
         }
 
