@@ -728,61 +728,61 @@ namespace RiskAssessmentApp.ViewModels
                                     using (var cts = new CancellationTokenSource())
                                     {
                                         RiskAppSettingsRequestModel requestData = new RiskAppSettingsRequestModel();
-                                        var settingsResult = await UserManager.Instance.GetAppSettings(requestData, cts.Token);
+                                        var result = await UserManager.Instance.GetAppSettings(requestData, cts.Token);
                                         // Unlike the load path, settings are saved only when
                                         // IsSuccess is true, and missing or empty lists are stored
                                         // as empty strings.
-                                        if (settingsResult.response != null && settingsResult.response.IsSuccess)
+                                        if (result.response != null && result.response.IsSuccess)
                                         {
                                             RiskAppSettingsModel settingsDataModel = new RiskAppSettingsModel();
 
-                                            settingsDataModel.Lockout = settingsResult.response.Lockout;
-                                            settingsDataModel.UseActivity = settingsResult.response.UseActivity;
-                                            settingsDataModel.UseTemplates = settingsResult.response.UseTemplates;
-                                            settingsDataModel.SeverityTitle = settingsResult.response.SeverityTitle;
-                                            settingsDataModel.LikelihoodTitle = settingsResult.response.LikelihoodTitle;
+                                            settingsDataModel.Lockout = result.response.Lockout;
+                                            settingsDataModel.UseActivity = result.response.UseActivity;
+                                            settingsDataModel.UseTemplates = result.response.UseTemplates;
+                                            settingsDataModel.SeverityTitle = result.response.SeverityTitle;
+                                            settingsDataModel.LikelihoodTitle = result.response.LikelihoodTitle;
 
-                                            if (settingsResult.response.Severity != null && settingsResult.response.Severity.Count > 0)
+                                            if (result.response.Severity != null && result.response.Severity.Count > 0)
                                             {
-                                                settingsDataModel.Severity = JsonConvert.SerializeObject(settingsResult.response.Severity);
+                                                settingsDataModel.Severity = JsonConvert.SerializeObject(result.response.Severity);
                                             }
                                             else
                                             {
                                                 settingsDataModel.Severity = string.Empty;
                                             }
 
-                                            if (settingsResult.response.Likelihood != null && settingsResult.response.Likelihood.Count > 0)
+                                            if (result.response.Likelihood != null && result.response.Likelihood.Count > 0)
                                             {
-                                                settingsDataModel.Likelihood = JsonConvert.SerializeObject(settingsResult.response.Likelihood);
+                                                settingsDataModel.Likelihood = JsonConvert.SerializeObject(result.response.Likelihood);
                                             }
                                             else
                                             {
                                                 settingsDataModel.Likelihood = string.Empty;
                                             }
 
-                                            if (settingsResult.response.Matrix != null && settingsResult.response.Matrix.Count > 0)
+                                            if (result.response.Matrix != null && result.response.Matrix.Count > 0)
                                             {
-                                                settingsDataModel.Matrix = JsonConvert.SerializeObject(settingsResult.response.Matrix);
+                                                settingsDataModel.Matrix = JsonConvert.SerializeObject(result.response.Matrix);
                                             }
                                             else
                                             {
                                                 settingsDataModel.Matrix = string.Empty;
                                             }
 
-                                            if (settingsResult.response.PersonsAffected != null && settingsResult.response.PersonsAffected.Count > 0)
+                                            if (result.response.PersonsAffected != null && result.response.PersonsAffected.Count > 0)
                                             {
-                                                settingsDataModel.PersonsAffected = JsonConvert.SerializeObject(settingsResult.response.PersonsAffected);
+                                                settingsDataModel.PersonsAffected = JsonConvert.SerializeObject(result.response.PersonsAffected);
                                             }
                                             else
                                             {
                                                 settingsDataModel.PersonsAffected = string.Empty;
                                             }
 
-                                            settingsDataModel.PersonsAffectedAsCheckbox = settingsResult.response.PersonsAffectedAsCheckbox;
+                                            settingsDataModel.PersonsAffectedAsCheckbox = result.response.PersonsAffectedAsCheckbox;
 
-                                            if (settingsResult.response.HazardTypes != null && settingsResult.response.HazardTypes.Count > 0)
+                                            if (result.response.HazardTypes != null && result.response.HazardTypes.Count > 0)
                                             {
-                                                settingsDataModel.HazardTypes = JsonConvert.SerializeObject(settingsResult.response.HazardTypes);
+                                                settingsDataModel.HazardTypes = JsonConvert.SerializeObject(result.response.HazardTypes);
                                             }
                                             else
                                             {
@@ -908,8 +908,8 @@ namespace RiskAssessmentApp.ViewModels
 
 
                             submitRequestModel.AttachmentCount = attachementCount;
-                            var result = await UserManager.Instance.SubmitAssessment(submitRequestModel, cts.Token);
-                            if (result.response != null && result.response.IsSuccess == true)
+                            var submitResult = await UserManager.Instance.SubmitAssessment(submitRequestModel, cts.Token);
+                            if (submitResult.response != null && submitResult.response.IsSuccess == true)
                             {
                                 // Uploads, the user counter and the local delete run only when the
                                 // local user table has rows.
@@ -934,7 +934,7 @@ namespace RiskAssessmentApp.ViewModels
                                                     AttachmentRequestModel attachmentRequestModel = new AttachmentRequestModel();
                                                     // Each photo is tied to the reference returned by
                                                     // the submit and to its hazard's SubId.
-                                                    attachmentRequestModel.AssessmentReference = result.response?.newAssessmentRef ?? string.Empty;
+                                                    attachmentRequestModel.AssessmentReference = submitResult.response?.newAssessmentRef ?? string.Empty;
                                                     attachmentRequestModel.HazardId = insideHazard.SubId.ToString();
                                                     attachmentRequestModel.AttachmentTitle = attachment.UploadedFileName;
                                                     attachmentRequestModel.AttachmentType = attachment.UploadedFileType;
@@ -992,29 +992,29 @@ namespace RiskAssessmentApp.ViewModels
                                             await App.Database.DeleteRiskAssessment(RiskAssessmentModelData);
 
                                             UserDialogs.Instance.HideLoading();
-                                            await m_View.Navigation.PushAsync(new SubmitAssessmentPage(result.response.newAssessmentRef));
+                                            await m_View.Navigation.PushAsync(new SubmitAssessmentPage(submitResult.response.newAssessmentRef));
                                         }
                                     }
                                 }
                             }
                             else
                             {
-                                if (result.response1 != null && result.response1.ErrorException != null)
+                                if (submitResult.response1 != null && submitResult.response1.ErrorException != null)
                                 {
                                     UserDialogs.Instance.HideLoading();
-                                    await m_View.DisplayAlert("Alert", result.response1.ErrorException.Message, "OK");
+                                    await m_View.DisplayAlert("Alert", submitResult.response1.ErrorException.Message, "OK");
                                     // The reference returned with a failed submit is kept on the
                                     // local record, so the next submit sends it as
                                     // AssessmentReference instead of an empty string. When the
                                     // response itself is null, the stored reference becomes null.
-                                    RiskAssessmentModelData.AssessmentReferenceNumber = result.response?.newAssessmentRef;
+                                    RiskAssessmentModelData.AssessmentReferenceNumber = submitResult.response?.newAssessmentRef;
                                     await App.Database.UpdateRiskAssessment(RiskAssessmentModelData);
                                     return;
                                 }
 
                                 UserDialogs.Instance.HideLoading();
                                 await m_View.DisplayAlert("Alert", "Something went wrong", "OK");
-                                RiskAssessmentModelData.AssessmentReferenceNumber = result.response?.newAssessmentRef;
+                                RiskAssessmentModelData.AssessmentReferenceNumber = submitResult.response?.newAssessmentRef;
                                 await App.Database.UpdateRiskAssessment(RiskAssessmentModelData);
                                 return;
                             }
