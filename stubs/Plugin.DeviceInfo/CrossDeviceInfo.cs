@@ -1,7 +1,6 @@
-// Stand-in for the Plugin.DeviceInfo package: what the device tells about itself, read from this
-// machine and the app's assembly each time a member is read.
+// Stand-in for the Plugin.DeviceInfo package: the app version the device reports, read from the
+// app's assembly.
 using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 
@@ -26,25 +25,6 @@ namespace Plugin.DeviceInfo
                     ?? Assembly.GetEntryAssembly();
                 var version = assembly?.GetName().Version;
                 return version == null ? "0.0.0" : version.ToString(3);
-            }
-        }
-
-        public string Id => File.Exists("/etc/machine-id") ? File.ReadAllText("/etc/machine-id").Trim() : Environment.MachineName;
-
-        public string Model
-        {
-            get
-            {
-                try
-                {
-                    var name = File.ReadAllText("/sys/devices/virtual/dmi/id/product_name").Trim();
-                    if (name.Length > 0)
-                        return name;
-                }
-                catch (Exception)
-                {
-                }
-                return Environment.MachineName;
             }
         }
     }

@@ -11,8 +11,6 @@ namespace Plugin.Media.Abstractions
     public class StoreCameraMediaOptions
     {
         public int CompressionQuality { get; set; } = 100;
-        public string Directory { get; set; }
-        public string Name { get; set; }
     }
 
     public class MediaFile

@@ -22,7 +22,7 @@ namespace Plugin.Media
         }
 
         /// <summary>
-        /// Copies the named image to Pictures/[Directory]/[Name] under the app data folder.
+        /// Copies the named image to Pictures/IMG_[time] under the app data folder, as a camera saves it.
         /// </summary>
         public Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options)
         {
@@ -31,10 +31,9 @@ namespace Plugin.Media
                 return Task.FromResult<MediaFile>(null);
 
             var appData = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create);
-            var folder = Path.Combine(appData, "Pictures", options.Directory ?? "");
-            var name = options.Name ?? "IMG_" + DateTime.Now.ToString("yyyyMMdd_HHmmss") + Path.GetExtension(source);
+            var folder = Path.Combine(appData, "Pictures");
             Directory.CreateDirectory(folder);
-            var path = Path.Combine(folder, name);
+            var path = Path.Combine(folder, "IMG_" + DateTime.Now.ToString("yyyyMMdd_HHmmss") + Path.GetExtension(source));
             File.Copy(source, path, true);
             return Task.FromResult(new MediaFile(path));
         }

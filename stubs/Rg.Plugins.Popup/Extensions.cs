@@ -1,21 +1,9 @@
-// Stand-in for the Rg.Plugins.Popup package: popup calls on a page's INavigation.
-using System.Threading.Tasks;
-using Rg.Plugins.Popup.Pages;
-using Rg.Plugins.Popup.Services;
-using Xamarin.Forms;
+// Stand-in for the Rg.Plugins.Popup package: the namespace of its INavigation extensions.
 
 namespace Rg.Plugins.Popup.Extensions
 {
+    // The app imports this namespace but calls none of its extension methods.
     public static class NavigationExtensions
     {
-        public static Task PushPopupAsync(this INavigation navigation, PopupPage page, bool animate = true)
-        {
-            return PopupNavigation.Instance.PushAsync(page, animate);
-        }
-
-        public static Task PopPopupAsync(this INavigation navigation, bool animate = true)
-        {
-            return PopupNavigation.Instance.PopAsync(animate);
-        }
     }
 }

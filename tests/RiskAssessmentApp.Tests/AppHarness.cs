@@ -67,6 +67,19 @@ namespace RiskAssessmentApp.Tests
             return screen;
         }
 
+        /// <summary>From the dashboard through step 1 of a new assessment, every required field but the title filled as asked.</summary>
+        public static void FillDetails(Screen screen, string title = "Forklift loading")
+        {
+            screen.Tap("Create a new Risk Assessment");
+            screen.Tap("Create a Risk Assessment");
+            screen.Tap("Calender.png");
+            screen.SetDate(null, new DateTime(2026, 5, 4));
+            screen.Type("location", "Depot");
+            screen.Type("assessmentTitle", title);
+            screen.Type("assessmentDescription", "Loading bay");
+            screen.Tap("Next");
+        }
+
         public static void EnterPin(Screen screen, string pin)
         {
             for (int i = 0; i < pin.Length; i++)

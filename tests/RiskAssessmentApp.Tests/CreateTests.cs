@@ -20,19 +20,6 @@ namespace RiskAssessmentApp.Tests
 
         static RiskAssessmentModel Stored() => App.Database.GetRiskAssessment().Result.Single();
 
-        /// <summary>From the dashboard through step 1 with every required field but the title when asked.</summary>
-        static void FillDetails(Screen screen, string title = "Forklift loading")
-        {
-            screen.Tap("Create a new Risk Assessment");
-            screen.Tap("Create a Risk Assessment");
-            screen.Tap("Calender.png");
-            screen.SetDate(null, new DateTime(2026, 5, 4));
-            screen.Type("location", "Depot");
-            screen.Type("assessmentTitle", title);
-            screen.Type("assessmentDescription", "Loading bay");
-            screen.Tap("Next");
-        }
-
         [Fact]
         public void ChooserFollowsTheUseTemplatesSetting()
         {
@@ -56,7 +43,7 @@ namespace RiskAssessmentApp.Tests
         public void DetailsNextStoresTheIncompleteAssessmentAndOpensPersonsAffected()
         {
             var screen = app.SignIn();
-            FillDetails(screen);
+            AppHarness.FillDetails(screen);
             Assert.Equal("PersonsAffected", screen.PageName);
             var stored = Stored();
             Assert.True(stored.IsInComplete);
@@ -69,7 +56,7 @@ namespace RiskAssessmentApp.Tests
         public void DetailsNextWithAnEmptyTitleAlertsAndStoresNothing()
         {
             var screen = app.SignIn();
-            FillDetails(screen, title: "");
+            AppHarness.FillDetails(screen, title: "");
             Assert.Equal("CreateAssessmentPage", screen.PageName);
             Assert.Contains("!! ", screen.Text());
             Assert.Empty(App.Database.GetRiskAssessment().Result);
@@ -79,7 +66,7 @@ namespace RiskAssessmentApp.Tests
         public void PersonsAffectedCountersStoreTheAnswersAndOpenTheHazardList()
         {
             var screen = app.SignIn();
-            FillDetails(screen);
+            AppHarness.FillDetails(screen);
             screen.Tap("Next");
             Assert.Equal("PersonsAffected", screen.PageName);
             Assert.Contains("!! ", screen.Text());
@@ -99,7 +86,7 @@ namespace RiskAssessmentApp.Tests
         public void PersonsAffectedAsCheckboxShowsSwitchesWhoseChoiceIsStored()
         {
             var screen = app.SignIn(settings => settings.PersonsAffectedAsCheckbox = "y");
-            FillDetails(screen);
+            AppHarness.FillDetails(screen);
             Assert.DoesNotContain("[+]", screen.Text());
             screen.Toggle(null, 3);
             screen.Tap("Next");
@@ -112,7 +99,7 @@ namespace RiskAssessmentApp.Tests
         public void IncompleteRowEditsWithTheStoredValuesAndDeletes()
         {
             var screen = app.SignIn();
-            FillDetails(screen);
+            AppHarness.FillDetails(screen);
             screen.Tap("LeftArrow.png");
             screen.Tap("Forklift loading");
             Assert.Equal("IncompleteAssessmentAction", screen.PageName);

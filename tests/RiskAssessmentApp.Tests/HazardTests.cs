@@ -26,14 +26,7 @@ namespace RiskAssessmentApp.Tests
         Screen HazardList()
         {
             var screen = app.SignIn();
-            screen.Tap("Create a new Risk Assessment");
-            screen.Tap("Create a Risk Assessment");
-            screen.Tap("Calender.png");
-            screen.SetDate(null, new DateTime(2025, 6, 1));
-            screen.Type("location", "Warehouse");
-            screen.Type("assessmentTitle", "Racking check");
-            screen.Type("assessmentDescription", "Loading bay");
-            screen.Tap("Next");
+            AppHarness.FillDetails(screen);
             screen.Tap("+");
             screen.Tap("Next");
             Assert.Equal("HazardListPage", screen.PageName);

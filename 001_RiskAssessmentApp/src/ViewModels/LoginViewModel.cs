@@ -83,6 +83,9 @@ namespace RiskAssessmentApp.ViewModels
         {
             try
             {
+                // Runs from the login page's constructor while App is still being built: yield
+                // first, so the PIN page set below is not overwritten by App's own MainPage.
+                await Task.Yield();
                 var UserModelList = await App.Database.GetUsersAsync();
                 if (UserModelList != null)
                 {
