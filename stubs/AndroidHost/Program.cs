@@ -15,7 +15,8 @@ pick NAME ITEM      pick an item in a picker (NAME -: the open choice dialog)
 toggle NAME         toggle a switch
 date [NAME] DATE    set a date picker, dd/MM/yyyy (no NAME: the open date dialog)
 media PATH          the image file the camera or gallery hands back
-back | resume | screen | quit";
+back | resume | screen | quit
+NAME: an x:Name, placeholder or title; one with spaces in double quotes, e.g. pick ""Current likelihood"" Possible";
 
         static void Main()
         {
@@ -43,7 +44,7 @@ back | resume | screen | quit";
         {
             var words = line.Split(' ', 2);
             var rest = words.Length > 1 ? words[1] : "";
-            var first = rest.Split(' ', 2);
+            var first = NameAndRest(rest);
             switch (words[0])
             {
                 case "tap":
@@ -63,7 +64,7 @@ back | resume | screen | quit";
                     screen.Pick(first[0] == "-" ? null : first[0], first.ElementAtOrDefault(1) ?? "");
                     break;
                 case "toggle":
-                    screen.Toggle(rest);
+                    screen.Toggle(rest.Trim('"'));
                     break;
                 case "date":
                     var date = DateTime.ParseExact(first.Last(), "dd/MM/yyyy", CultureInfo.InvariantCulture);
@@ -84,6 +85,15 @@ back | resume | screen | quit";
                     Console.WriteLine(Help);
                     break;
             }
+        }
+
+        // The NAME at the start of a line's rest (in double quotes if it has spaces), then the rest.
+        static string[] NameAndRest(string rest)
+        {
+            var end = rest.StartsWith("\"") ? rest.IndexOf('"', 1) : -1;
+            if (end < 0)
+                return rest.Split(' ', 2);
+            return new[] { rest.Substring(1, end - 1), rest.Substring(end + 1).TrimStart() };
         }
     }
 }

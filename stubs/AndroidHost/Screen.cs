@@ -237,11 +237,13 @@ namespace AndroidHost
             return true;
         }
 
+        // A disabled view takes no touch: it reaches the enabled view around it.
         static void Touch(Element element)
         {
-            if (!Enabled(element))
-                throw new InvalidOperationException($"{Label(element)} is disabled");
-            for (var e = element; e != null && !(e is Page); e = e.Parent)
+            var start = element;
+            while (!(start is Page) && !Enabled(start))
+                start = start.Parent;
+            for (var e = start; e != null && !(e is Page); e = e.Parent)
             {
                 switch (e)
                 {
@@ -269,7 +271,7 @@ namespace AndroidHost
                         return;
                 }
             }
-            throw new InvalidOperationException($"nothing happens when {Label(element)} is tapped");
+            throw new InvalidOperationException(start == element ? $"nothing happens when {Label(element)} is tapped" : $"{Label(element)} is disabled");
         }
 
         // The element for an action: the open dialog's picker if target is null or names it, else

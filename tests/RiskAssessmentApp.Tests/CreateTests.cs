@@ -103,6 +103,7 @@ namespace RiskAssessmentApp.Tests
             screen.Tap("LeftArrow.png");
             screen.Tap("Forklift loading");
             Assert.Equal("IncompleteAssessmentAction", screen.PageName);
+            Assert.Contains($"popup {screen.PageName} ==\nForklift loading\n", screen.Text());
             screen.Tap("Edit this Assessment");
             Assert.Equal("CreateAssessmentPage", screen.PageName);
             Assert.Contains("[entry assessmentTitle (Assessment Title): \"Forklift loading\"]", screen.Text());
@@ -123,6 +124,7 @@ namespace RiskAssessmentApp.Tests
             Assert.Contains("1\nUnsubmitted Risk Assessments", screen.Text());
             screen.Tap("Ready one");
             Assert.Equal("UnSubmittedAssessmentAction", screen.PageName);
+            Assert.Contains($"popup {screen.PageName} ==\nReady one\n", screen.Text());
             screen.Tap("Edit this Assessment");
             Assert.Contains("[entry location (Location of Assessment): \"Yard\"]", screen.Text());
             screen.Tap("Back");

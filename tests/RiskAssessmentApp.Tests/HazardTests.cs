@@ -146,7 +146,7 @@ namespace RiskAssessmentApp.Tests
             Assert.Contains("!! Required field: Please provide action", screen.Text());
             screen.Tap("Ok");
             screen.Type("Remedial action(Leave blank if N/A)", "Move boxes");
-            screen.Tap("Calender.png");
+            screen.Tap("Due Date");
             screen.SetDate(null, new DateTime(2025, 7, 20));
             screen.Tap("Save");
             screen.Tap("+ Add Actions");

@@ -136,6 +136,7 @@ namespace RiskAssessmentApp.ViewModels
             {
                 selectedIncompleteData = value;
                 this.OnPropertyChanged(nameof(SelectedIncompleteData));
+                SelectedIncidentType = value?.AssessmentTitle;
             }
         }
 
@@ -150,8 +151,14 @@ namespace RiskAssessmentApp.ViewModels
             {
                 selectedUnSubmittedData = value;
                 this.OnPropertyChanged(nameof(SelectedUnSubmittedData));
+                SelectedIncidentType = value?.AssessmentTitle;
             }
         }
+
+        /// <summary>
+        /// The action popup's header shows the title of the assessment tapped last.
+        /// </summary>
+        public string SelectedIncidentType { get; private set; }
 
         int totalNumberOfSubmittedRiskAssessments;
         public int TotalNumberOfSubmittedRiskAssessments
