@@ -102,6 +102,7 @@ namespace RiskAssessmentApp
                 else
                 {
                     await UserDialogs.Instance.AlertAsync("Location Permission is required", "Permission Required");
+                    break;
                 }
             }
         }
@@ -127,6 +128,7 @@ namespace RiskAssessmentApp
                     else
                     {
                         await UserDialogs.Instance.AlertAsync("Camera permission is required please give permission", "Permission Required");
+                        break;
                     }
                 }
             }
@@ -134,8 +136,8 @@ namespace RiskAssessmentApp
         }
 
         /// <summary>
-        /// Returns only once the permission is granted or an exception is thrown, which the empty
-        /// catch swallows. A refusal shows an alert and then checks and requests again.
+        /// Returns once the permission is granted, refused or an exception is thrown, which the
+        /// empty catch swallows. A refusal shows an alert once; the app goes on without it.
         /// </summary>
         private async System.Threading.Tasks.Task PhotoPermission()
         {
@@ -158,6 +160,7 @@ namespace RiskAssessmentApp
                     else
                     {
                         await UserDialogs.Instance.AlertAsync("Photos permission is required please give permission", "Permission Required");
+                        break;
                     }
                 }
             }
@@ -184,6 +187,7 @@ namespace RiskAssessmentApp
                     else
                     {
                         await UserDialogs.Instance.AlertAsync("Storage permission is required please give permission", "Permission Required");
+                        break;
                     }
                 }
             }

@@ -54,12 +54,6 @@ namespace Android.App
         {
         }
 
-        // The device user has refused no permission with "don't ask again" yet.
-        public bool ShouldShowRequestPermissionRationale(string permission)
-        {
-            return false;
-        }
-
         public virtual void Finish()
         {
             IsFinishing = true;
@@ -82,6 +76,13 @@ namespace Android.Content
         public void StartActivity(Type type)
         {
             DeviceScreen.StartActivity(type);
+        }
+
+        // The device user has granted every permission but those named in RISKAPP_DENIED_PERMISSIONS.
+        public Permission CheckSelfPermission(string permission)
+        {
+            var denied = (Environment.GetEnvironmentVariable("RISKAPP_DENIED_PERMISSIONS") ?? "").Split(',');
+            return Array.Exists(denied, name => name.Trim() == permission) ? Permission.Denied : Permission.Granted;
         }
     }
 }

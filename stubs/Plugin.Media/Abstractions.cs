@@ -1,4 +1,5 @@
 // Stand-in for the Xam.Plugin.Media package: the options the app sets and the file it gets back.
+using System;
 using System.IO;
 
 namespace Plugin.Media.Abstractions
@@ -13,7 +14,7 @@ namespace Plugin.Media.Abstractions
         public int CompressionQuality { get; set; } = 100;
     }
 
-    public class MediaFile
+    public class MediaFile : IDisposable
     {
         public MediaFile(string path)
         {
@@ -25,6 +26,11 @@ namespace Plugin.Media.Abstractions
         public Stream GetStream()
         {
             return File.OpenRead(Path);
+        }
+
+        // Each GetStream opens its own stream, which its caller disposes; the file holds nothing open.
+        public void Dispose()
+        {
         }
     }
 }

@@ -54,9 +54,11 @@ namespace RiskAssessmentApp.Tests
         }
 
         /// <summary>Starts the app and signs jsmith in with a new PIN: the dashboard shows.</summary>
-        public Screen SignIn(Action<AppSettings> settings = null)
+        public Screen SignIn(Action<AppSettings> settings = null) => SignIn(Start(settings));
+
+        /// <summary>Signs jsmith in on a started app with a new PIN.</summary>
+        public static Screen SignIn(Screen screen)
         {
-            var screen = Start(settings);
             screen.Type("Username", "jsmith", pressReturn: true);
             screen.Type("txtPassword", "Passw0rd!");
             screen.Tap("NEXT");

@@ -30,6 +30,24 @@ namespace RiskAssessmentApp.Tests
         }
 
         [Fact]
+        public void ARefusedPermissionIsAlertedOnceAtStart()
+        {
+            System.Environment.SetEnvironmentVariable("RISKAPP_DENIED_PERMISSIONS", "Photos");
+            try
+            {
+                var screen = app.Start();
+                Assert.Contains("!! Permission Required: Photos permission is required", screen.Text());
+                screen.Tap("OK");
+                Assert.DoesNotContain("!! ", screen.Text());
+                Assert.Equal("LoginPage", screen.PageName);
+            }
+            finally
+            {
+                System.Environment.SetEnvironmentVariable("RISKAPP_DENIED_PERMISSIONS", null);
+            }
+        }
+
+        [Fact]
         public void UsernameCheckAsksTheServiceAndReportsFailures()
         {
             var screen = app.Start();
@@ -59,6 +77,7 @@ namespace RiskAssessmentApp.Tests
             var user = App.Database.GetUsersAsync().Result.Single();
             Assert.True(user.IsMemInfoAnswerValid);
             Assert.Equal("1234", user.LoginPin);
+            Assert.Null(user.Password);
             Assert.Equal("y", App.Database.GetAppSettingsAsync().Result.UseTemplates);
         }
 
@@ -72,6 +91,19 @@ namespace RiskAssessmentApp.Tests
             screen.Tap("Next");
             Assert.Equal("CheckMemInfoPage", screen.PageName);
             Assert.Contains("!! ", screen.Text());
+        }
+
+        [Fact]
+        public void MemorableAnswerRefusedByTheServiceShowsItsMessage()
+        {
+            var screen = app.Start();
+            screen.Type("Username", "jsmith", pressReturn: true);
+            screen.Type("txtPassword", "Passw0rd!");
+            screen.Tap("NEXT");
+            app.Service.Users.Single(u => u.userName == "jsmith").userDeviceGuid = "revoked";
+            screen.Type("Answer", "Riverside");
+            screen.Tap("Next");
+            Assert.Contains("The device is not recognised.", screen.Text());
         }
 
         [Fact]

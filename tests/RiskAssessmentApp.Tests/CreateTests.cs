@@ -83,6 +83,33 @@ namespace RiskAssessmentApp.Tests
         }
 
         [Fact]
+        public void PersonsAffectedWithoutOptionsFromTheServiceAsksForAPersonType()
+        {
+            var screen = app.SignIn(settings => settings.PersonsAffected = null);
+            AppHarness.FillDetails(screen);
+            screen.Tap("Next");
+            Assert.Contains("Please provide at least one person type", screen.Text());
+        }
+
+        [Fact]
+        public void WithoutServiceSettingsSignInEndsAndAStoredDraftReachesPersonsAffected()
+        {
+            var screen = app.Start();
+            app.Service.Settings = null;
+            AppHarness.SignIn(screen);
+            Assert.Equal("DashboardPage", screen.PageName);
+            App.Database.SaveRiskAssessment(new RiskAssessmentModel { Id = Guid.NewGuid(), AssessmentTitle = "Draft one", AssessorName = "John Smith", AssessmentLocation = "Yard", AssessmentDescription = "Bay", AssessmentDate = new DateTime(2026, 5, 4), IsInComplete = true }).Wait();
+            screen.Resume();
+            AppHarness.EnterPin(screen, "1234");
+            screen.Tap("Draft one");
+            screen.Tap("Edit this Assessment");
+            screen.Tap("Next");
+            Assert.Equal("PersonsAffected", screen.PageName);
+            screen.Tap("Next");
+            Assert.Contains("Please provide at least one person type", screen.Text());
+        }
+
+        [Fact]
         public void PersonsAffectedAsCheckboxShowsSwitchesWhoseChoiceIsStored()
         {
             var screen = app.SignIn(settings => settings.PersonsAffectedAsCheckbox = "y");

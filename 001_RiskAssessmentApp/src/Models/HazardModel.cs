@@ -82,6 +82,7 @@ namespace RiskAssessmentApp.Models
         [Ignore]
         public ObservableCollection<HazardActionModel> HazardActionList { get; set; }
 
+        [Ignore]
         public ObservableCollection<HazardMediaModel> HazardMediaList { get; set; }
 
 

@@ -62,8 +62,9 @@ namespace RiskAssessmentApp.Services
                 {
                     // The parsed object replaces the placeholder. The flags are set afterwards
                     // because they are JsonIgnore and the body never carries them. An empty body
-                    // parses to null, and the next line then throws into the catch below.
-                    _returnValue = Newtonsoft.Json.JsonConvert.DeserializeObject<CheckUserNameResponseModel>(serviceResponse.Response);
+                    // parses to null and is thrown into the catch below, which keeps the placeholder.
+                    _returnValue = Newtonsoft.Json.JsonConvert.DeserializeObject<CheckUserNameResponseModel>(serviceResponse.Response)
+                        ?? throw new Newtonsoft.Json.JsonSerializationException("The service sent an empty response.");
 
                     _returnValue.IsSuccess = true;
                     _returnValue.ErrorEcxeption = null;
@@ -128,7 +129,8 @@ namespace RiskAssessmentApp.Services
             {
                 if (serviceResponse.StatusCode == System.Net.HttpStatusCode.OK)
                 {
-                    _returnValue = Newtonsoft.Json.JsonConvert.DeserializeObject<LoginResponseModel>(serviceResponse.Response);
+                    _returnValue = Newtonsoft.Json.JsonConvert.DeserializeObject<LoginResponseModel>(serviceResponse.Response)
+                        ?? throw new Newtonsoft.Json.JsonSerializationException("The service sent an empty response.");
 
                     _returnValue.IsSuccess = true;
                     _returnValue.ErrorEcxeption = null;
@@ -183,7 +185,8 @@ namespace RiskAssessmentApp.Services
             {
                 if (serviceResponse.StatusCode == System.Net.HttpStatusCode.OK)
                 {
-                    _returnValue = Newtonsoft.Json.JsonConvert.DeserializeObject<RiskAppSettingsResponseModel>(serviceResponse.Response);
+                    _returnValue = Newtonsoft.Json.JsonConvert.DeserializeObject<RiskAppSettingsResponseModel>(serviceResponse.Response)
+                        ?? throw new Newtonsoft.Json.JsonSerializationException("The service sent an empty response.");
 
                     _returnValue.IsSuccess = true;
                     _returnValue.ErrorEcxeption = null;
@@ -239,7 +242,8 @@ namespace RiskAssessmentApp.Services
             {
                 if (serviceResponse.StatusCode == System.Net.HttpStatusCode.OK)
                 {
-                    _returnValue = Newtonsoft.Json.JsonConvert.DeserializeObject<CheckMemInfoResponseModel>(serviceResponse.Response);
+                    _returnValue = Newtonsoft.Json.JsonConvert.DeserializeObject<CheckMemInfoResponseModel>(serviceResponse.Response)
+                        ?? throw new Newtonsoft.Json.JsonSerializationException("The service sent an empty response.");
 
                     _returnValue.IsSuccess = true;
                     _returnValue.ErrorEcxeption = null;
@@ -345,7 +349,8 @@ namespace RiskAssessmentApp.Services
             {
                 if (serviceResponse.StatusCode == System.Net.HttpStatusCode.OK)
                 {
-                    _returnValue = Newtonsoft.Json.JsonConvert.DeserializeObject<SingleTemplateResponseModel>(serviceResponse.Response);
+                    _returnValue = Newtonsoft.Json.JsonConvert.DeserializeObject<SingleTemplateResponseModel>(serviceResponse.Response)
+                        ?? throw new Newtonsoft.Json.JsonSerializationException("The service sent an empty response.");
 
                     _returnValue.IsSuccess = true;
                     _returnValue.ErrorEcxeption = null;
@@ -419,7 +424,8 @@ namespace RiskAssessmentApp.Services
             {
                 if (serviceResponse.StatusCode == System.Net.HttpStatusCode.OK)
                 {
-                    _returnValue = Newtonsoft.Json.JsonConvert.DeserializeObject<SubmitAssessmentResponseModel>(serviceResponse.Response);
+                    _returnValue = Newtonsoft.Json.JsonConvert.DeserializeObject<SubmitAssessmentResponseModel>(serviceResponse.Response)
+                        ?? throw new Newtonsoft.Json.JsonSerializationException("The service sent an empty response.");
 
                     _returnValue.IsSuccess = true;
                     _returnValue.ErrorEcxeption = null;

@@ -129,7 +129,7 @@ namespace RiskAssessmentApp.ViewModels
                             }
                             else
                             {
-                                await m_View.DisplayAlert("Security Info Alert.", userModelResult.ResponseHeaderData.ErrorException.Message, "Ok");
+                                await m_View.DisplayAlert("Security Info Alert.", userModelResult.ResponseData.ErrorMessage ?? userModelResult.ResponseData.ErrorEcxeption?.Message, "Ok");
                             }
                         }                    
                     }

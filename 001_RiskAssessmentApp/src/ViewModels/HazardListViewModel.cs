@@ -771,7 +771,7 @@ namespace RiskAssessmentApp.ViewModels
                                         }
                                     }
                                     subitem.Status = await GetStatusOfHazard(subitem);
-                                    foreach (var subitemtemp in subitem.HazardActionList)
+                                    foreach (var subitemtemp in subitem.HazardActionList ?? new ObservableCollection<HazardActionModel>())
                                     {
                                         // Due dates are persisted only as text and rebuilt here
                                         // with the same Constants.dateFormat and invariant culture
@@ -1280,6 +1280,7 @@ namespace RiskAssessmentApp.ViewModels
                 {
                     // The title is set before the page is pushed so the page opens showing "Add
                     // Hazard".
+                    SelectedHazard = null;
                     AddHazardTitle = "Add Hazard";
                     await m_View.Navigation.PushAsync(new AddHazardPopup(this));
                     await PopupNavigation.Instance.PopAllAsync();
@@ -1303,6 +1304,7 @@ namespace RiskAssessmentApp.ViewModels
             {
                 await SingleRun(async () =>
                 {
+                    SelectedHazard = null;
                     await PopupNavigation.Instance.PushAsync(new AddActivityPopup(this));
                 });
             }
@@ -1581,14 +1583,14 @@ namespace RiskAssessmentApp.ViewModels
                 App.IsMedia = true;
                 // Quality 25 keeps the stored images small, because each one is kept as Base64
                 // text inside the hazard JSON.
-                var file = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions
+                using var file = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions
                 {
                     CompressionQuality = 25
                 });
                 App.IsMedia = false;
                 if (file == null)
                     return;
-                var streamImage = file.GetStream();
+                using var streamImage = file.GetStream();
                 var fileName = Path.GetFileName(file.Path);
                 string base64StringImage = string.Empty;
 
@@ -1651,7 +1653,7 @@ namespace RiskAssessmentApp.ViewModels
                     return;
                 }
                 App.IsMedia = true;
-                var file = await CrossMedia.Current.TakePhotoAsync(new Plugin.Media.Abstractions.StoreCameraMediaOptions
+                using var file = await CrossMedia.Current.TakePhotoAsync(new Plugin.Media.Abstractions.StoreCameraMediaOptions
                 {
                     CompressionQuality = 25
                 });
@@ -1659,7 +1661,7 @@ namespace RiskAssessmentApp.ViewModels
                 if (file == null)
                     return;
 
-                var streamImage = file.GetStream();
+                using var streamImage = file.GetStream();
                 var fileName = Path.GetFileName(file.Path);
                 string base64StringImage = string.Empty;
 
@@ -1725,11 +1727,11 @@ namespace RiskAssessmentApp.ViewModels
                         return;
                     }
                     App.IsMedia = true;
-                    var file = await CrossMedia.Current.PickVideoAsync();
+                    using var file = await CrossMedia.Current.PickVideoAsync();
                     App.IsMedia = false;
                     if (file == null)
                         return;
-                    var streamImage = file.GetStream();
+                    using var streamImage = file.GetStream();
                     var fileName = Path.GetFileName(file.Path);
                     string base64StringImage = string.Empty;
 

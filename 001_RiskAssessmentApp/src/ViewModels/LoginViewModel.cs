@@ -142,11 +142,6 @@ namespace RiskAssessmentApp.ViewModels
             {
                 await SingleRun(async () =>
                 {
-                    var UserModelList = await App.Database.GetUsersAsync();
-                    if (UserModelList != null && UserModelList.Count > 0)
-                    {
-                        await App.Database.DeleteUserAsync();
-                    }
                     await CheckPasswordAction();
                 });
             }
@@ -225,6 +220,11 @@ namespace RiskAssessmentApp.ViewModels
                             }
                                 
                         }
+                        else
+                        {
+                            await m_View.DisplayAlert("Login Alert", checkUserResponse.ErrorMessage ?? checkUserResponse.ErrorEcxeption?.Message, "Ok");
+                            return;
+                        }
                     }
 
                     var loginRequestModel = new LoginRequestModel()
@@ -257,7 +257,6 @@ namespace RiskAssessmentApp.ViewModels
                         var email = new UserModel()
                         {
                             UserName = Username,
-                            Password = Password,
                         };
                         if (UserModelResponse != null)
                         {
@@ -271,6 +270,11 @@ namespace RiskAssessmentApp.ViewModels
                             email.LastName =  UserModelResponse.LastName;
                         }
 
+                        var UserModelList = await App.Database.GetUsersAsync();
+                        if (UserModelList != null && UserModelList.Count > 0)
+                        {
+                            await App.Database.DeleteUserAsync();
+                        }
                         await App.Database.SaveUserAsync(email);
                         await m_View.Navigation.PushAsync(new CheckMemInfoPage());
                     }
@@ -469,7 +473,7 @@ namespace RiskAssessmentApp.ViewModels
                             }
                             else
                             {
-                                await m_View.DisplayAlert("Mem Info Alert", checkMemInfoResult.ErrorException.Message, "Ok");
+                                await m_View.DisplayAlert("Mem Info Alert", checkMemInfoResponse.ErrorMessage ?? checkMemInfoResponse.ErrorEcxeption?.Message, "Ok");
                             }
                         }
                     }

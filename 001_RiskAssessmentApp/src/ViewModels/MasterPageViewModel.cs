@@ -38,6 +38,8 @@ namespace RiskAssessmentApp.ViewModels
                 {
                     string AccountID = Application.Current.Properties["AccountID"].ToString();
                     var logedUser = takelocalUser.Where(x => x.AccountId == AccountID).FirstOrDefault();
+                    if (logedUser == null)
+                        return;
                     if (!string.IsNullOrWhiteSpace(logedUser.FirstName + " " + logedUser.LastName))
                     {
                         UserFullName = logedUser.FirstName + " " + logedUser.LastName;

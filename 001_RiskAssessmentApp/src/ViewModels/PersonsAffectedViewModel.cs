@@ -105,9 +105,9 @@ namespace RiskAssessmentApp.ViewModels
                     await AddStaticList();
                 }
                 UserDialogs.Instance.HideLoading();
-                if (ActualData == null)
+                if (TempData == null)
                 {
-                    ActualData = new ObservableCollection<PersonsAffectedModel>();
+                    TempData = new ObservableCollection<PersonsAffectedModel>();
                 }
                 ActualData = TempData;
                 ListViewHeight = TempData.Count * 45 + TempData.Count * 15;
@@ -128,7 +128,7 @@ namespace RiskAssessmentApp.ViewModels
                 if (settings != null)
                 {
                     m_View.FindByName<Label>("noDataMessage").IsVisible = false;
-                    var forder = JsonConvert.DeserializeObject<ObservableCollection<PersonsAffectedModel>>(settings.PersonsAffected);
+                    var forder = JsonConvert.DeserializeObject<ObservableCollection<PersonsAffectedModel>>(settings.PersonsAffected) ?? new ObservableCollection<PersonsAffectedModel>();
                     foreach (PersonsAffectedModel itemForDeserialization in forder)
                     {
                         if (settings.PersonsAffectedAsCheckbox.ToLower() == "y")
@@ -280,7 +280,7 @@ namespace RiskAssessmentApp.ViewModels
 
                     foreach (PersonsAffectedModel data in ActualData)
                     {
-                        if (!IsInteger(data.optionValueCount.ToString()))
+                        if (!IsInteger(data.optionValueCount.ToString()) || data.optionValueCount > 9999)
                         {
                             if (data.optionValueCount < 0 || data.optionValueCount > 9999)
                             {

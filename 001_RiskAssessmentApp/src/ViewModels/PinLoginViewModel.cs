@@ -163,8 +163,8 @@ namespace RiskAssessmentApp.ViewModels
                             };
 
                             await App.Database.SaveAppSettingsAsync(appSettings);
-                            UserDialogs.Instance.HideLoading();
                         }
+                        UserDialogs.Instance.HideLoading();
                     }
                 }
             }

@@ -292,7 +292,7 @@ namespace RiskAssessmentApp.ViewModels
                                                 subitem.StatusImage = subitem.StatusImageName = await HazardStatusImage(getImageName.scoreValue);
                                         }
                                         subitem.Status = await GetStatusOfHazard(subitem);
-                                        foreach (var action in subitem.HazardActionList)
+                                        foreach (var action in subitem.HazardActionList ?? new ObservableCollection<HazardActionModel>())
                                         {
                                             // An empty due-date text becomes today at midnight. A
                                             // non-empty text must match Constants.dateFormat
@@ -349,12 +349,10 @@ namespace RiskAssessmentApp.ViewModels
                                 {
                                     if (subItem.HazardActionList != null && subItem.HazardActionList.ToList().Count > 0)
                                     {
-                                        actionCount = actionCount + subItem.HazardActionList.ToList().Count;
-                                        // actionCount is a running total over every hazard visited
-                                        // so far and is never reset, so each hazard with actions
-                                        // adds 140 times that total. Example: hazards with 2 and
-                                        // then 3 actions add 280 and then 700, 980 in all. A
-                                        // hazard with no actions adds a flat 112.
+                                        actionCount = subItem.HazardActionList.ToList().Count;
+                                        // Each hazard with actions adds 140 per action. Example:
+                                        // hazards with 2 and then 3 actions add 280 and then 420,
+                                        // 700 in all. A hazard with no actions adds a flat 112.
                                         HazardListHeight = HazardListHeight + (actionCount * 140);
                                     }
                                     else
@@ -491,14 +489,14 @@ namespace RiskAssessmentApp.ViewModels
                                 foreach (var item in TempData)
                                 {
                                     // Any case of y or n selects the mode, and any other value
-                                    // leaves both flags as deserialized. SettingsData must be
-                                    // present here, either stored or fetched above.
-                                    if (SettingsData.PersonsAffectedAsCheckbox.ToLower() == "y")
+                                    // leaves both flags as deserialized, as does a missing
+                                    // SettingsData (neither stored nor fetched above).
+                                    if (SettingsData?.PersonsAffectedAsCheckbox.ToLower() == "y")
                                     {
                                         item.IsSwitch = true;
                                         item.IsNumeric = false;
                                     }
-                                    else if (SettingsData.PersonsAffectedAsCheckbox.ToLower() == "n")
+                                    else if (SettingsData?.PersonsAffectedAsCheckbox.ToLower() == "n")
                                     {
                                         item.IsNumeric = true;
                                         item.IsSwitch = false;
@@ -996,6 +994,7 @@ namespace RiskAssessmentApp.ViewModels
                                         }
                                     }
                                 }
+                                UserDialogs.Instance.HideLoading();
                             }
                             else
                             {

@@ -24,8 +24,8 @@ namespace RiskAssessmentApp.Views {
         BindingContext = assessmentReviewViewModel;
         SizeChanged += OnSizeChanged;
       }
-      catch (Exception) {
-
+      catch (Exception e) {
+        Console.WriteLine("Error -" + e.Message);
       }
     }
     protected override void OnAppearing() {

@@ -84,7 +84,7 @@ namespace RiskAssessmentApp.Views
 
                     Menuicon.Margin = safeAreaInsets;
 
-                    safeAreaInsets.Bottom = safeAreaInsets.Top + CenterButton.Margin.Bottom;
+                    safeAreaInsets.Bottom = safeAreaInsets.Bottom + CenterButton.Margin.Bottom;
 
                     CenterButton.Margin = safeAreaInsets;
                 }

@@ -30,7 +30,7 @@ namespace RiskAssessmentApp.Views
                 BindingContext = viewModel;
                 this.SizeChanged += OnSizeChanged;
 
-                MessagingCenter.Subscribe<Object>("OpenMenu", "OpenMenu", (e) =>
+                MessagingCenter.Subscribe<Object>(this, "OpenMenu", (e) =>
                 {
                     viewModel.IsPresentedCustom = true;
                 });
@@ -101,7 +101,7 @@ namespace RiskAssessmentApp.Views
         {
             try
             {
-                MessagingCenter.Unsubscribe<Object>("OpenMenu", "OpenMenu");
+                MessagingCenter.Unsubscribe<Object>(this, "OpenMenu");
             }
             catch (Exception ex)
             {

@@ -13,8 +13,8 @@ namespace RiskAssessmentApp.Views
             BindableProperty.Create(propertyName: "CurrentPageNumber", returnType: typeof(string), declaringType: typeof(NavigationView), defaultValue: "", defaultBindingMode: BindingMode.TwoWay, propertyChanged: CurrentPageNumberPropertyChanged);
 
 
-        public static int NumberOfPagesCount { get; set; } = 0;
-        public static int CurrentPageNumberCount { get; set; } = 0;
+        public int NumberOfPagesCount { get; set; } = 0;
+        public int CurrentPageNumberCount { get; set; } = 0;
 
         public NavigationView()
         {
@@ -36,7 +36,7 @@ namespace RiskAssessmentApp.Views
                 {
                     // Convert.ToInt32 throws on text that is not a whole number; the catch below
                     // then leaves the stored count and the drawn dots as they were.
-                    NumberOfPagesCount = Convert.ToInt32(newValue);
+                    view.NumberOfPagesCount = Convert.ToInt32(newValue);
                     CreateNavigationView(bindable);
                 }
             }
@@ -58,7 +58,7 @@ namespace RiskAssessmentApp.Views
                 }
                 else
                 {
-                    CurrentPageNumberCount = Convert.ToInt32(newValue);
+                    view.CurrentPageNumberCount = Convert.ToInt32(newValue);
                     CreateNavigationView(bindable);
                 }
             }
@@ -72,22 +72,22 @@ namespace RiskAssessmentApp.Views
         {
             try
             {
+                var view = (NavigationView)bindable;
                 // Nothing is drawn until both counts are positive, so whichever property is set
                 // second triggers the first drawing.
-                if (NumberOfPagesCount <= 0 || CurrentPageNumberCount <= 0)
+                if (view.NumberOfPagesCount <= 0 || view.CurrentPageNumberCount <= 0)
                 {
                     return;
                 }
 
-                int firstNumber = CurrentPageNumberCount;
+                int firstNumber = view.CurrentPageNumberCount;
                 // Example: page 3 of 5 gives 3 filled dots, 2 outlined dots and the label "3/5".
                 // If the current page is past the total, this is negative and no outlined dots are
                 // added.
-                int secondNumber = NumberOfPagesCount - CurrentPageNumberCount;
+                int secondNumber = view.NumberOfPagesCount - view.CurrentPageNumberCount;
 
-                string totalText = string.Format("{0}/{1}", CurrentPageNumberCount, NumberOfPagesCount);
+                string totalText = string.Format("{0}/{1}", view.CurrentPageNumberCount, view.NumberOfPagesCount);
 
-                var view = (NavigationView)bindable;
                 // Clearing first keeps repeated changes from adding dots on top of the old ones.
                 view.slPageIndicator.Children.Clear();
 

@@ -51,8 +51,8 @@ namespace RiskAssessmentApp.Views
                     while (true)
                     {
                         // The request result is a dictionary keyed by permission, so the Storage
-                        // entry is read out. The loop ends only once that entry is Granted; each
-                        // refusal shows the alert and then asks again.
+                        // entry is read out. A refusal shows the alert once and the image is left
+                        // undecoded.
                         status = (await CrossPermissions.Current.RequestPermissionsAsync(Permission.Storage))[Permission.Storage];
                         if (status == PermissionStatus.Granted)
                         {
@@ -61,20 +61,21 @@ namespace RiskAssessmentApp.Views
                         else
                         {
                             await UserDialogs.Instance.AlertAsync("Storage permission is required please give permission", "Permission Required");
+                            return;
                         }
                     }
                 }
 
                 using (var data = SKImage.FromEncodedData(backupstream))
                 {
-                    data.Encode();
+                    data.Encode()?.Dispose();
                     DateTime nameDate = DateTime.Now;
 
                 }
             }
             catch (Exception ex)
             {
-
+                Console.WriteLine("Error -" + ex.Message);
             }
         }
 

@@ -22,8 +22,8 @@ namespace RiskAssessmentApp.Droid.InterfaceImplementation
                 bool isLocationPermiisionRequired = false;
 
                 var myActivity =  CrossCurrentActivity.Current.Activity;
-                if (myActivity.ShouldShowRequestPermissionRationale(Android.Manifest.Permission.AccessCoarseLocation) ||
-                    myActivity.ShouldShowRequestPermissionRationale(Android.Manifest.Permission.AccessFineLocation))
+                if (myActivity.CheckSelfPermission(Android.Manifest.Permission.AccessCoarseLocation) != Android.Content.PM.Permission.Granted ||
+                    myActivity.CheckSelfPermission(Android.Manifest.Permission.AccessFineLocation) != Android.Content.PM.Permission.Granted)
                 {
                     isLocationPermiisionRequired = true;
                 }
