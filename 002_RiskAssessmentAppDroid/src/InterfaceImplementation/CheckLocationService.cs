@@ -19,15 +19,15 @@ namespace RiskAssessmentApp.Droid.InterfaceImplementation
         {
             try
             {
-                bool isLocationPermiisionRequired = false;
+                bool isLocationPermissionRequired = false;
 
                 var myActivity =  CrossCurrentActivity.Current.Activity;
                 if (myActivity.CheckSelfPermission(Android.Manifest.Permission.AccessCoarseLocation) != Android.Content.PM.Permission.Granted ||
                     myActivity.CheckSelfPermission(Android.Manifest.Permission.AccessFineLocation) != Android.Content.PM.Permission.Granted)
                 {
-                    isLocationPermiisionRequired = true;
+                    isLocationPermissionRequired = true;
                 }
-                return isLocationPermiisionRequired;
+                return isLocationPermissionRequired;
             }
             catch (Exception exception)
             {
