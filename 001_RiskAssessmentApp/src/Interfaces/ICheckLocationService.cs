@@ -4,6 +4,6 @@ namespace RiskAssessmentApp.Interfaces
 {
     public interface ICheckLocationService
     {
-        Task<bool> checkLocation();
+        Task<bool> IsLocationPermissionRequired();
     }
 }

@@ -15,7 +15,7 @@ namespace RiskAssessmentApp.Droid.InterfaceImplementation
 {
     public class CheckLocationService : ICheckLocationService
     {
-        public async Task<bool> checkLocation()
+        public async Task<bool> IsLocationPermissionRequired()
         {
             try
             {
