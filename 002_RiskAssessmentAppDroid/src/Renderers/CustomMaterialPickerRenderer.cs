@@ -34,19 +34,19 @@ namespace RiskAssessmentApp.Droid.Renderers
             {
                 if (Control != null)
                 {
-                    var entry = Element as CustomPicker;
+                    var picker = Element as CustomPicker;
                     Control.HintEnabled = true;
-                    Control.Hint = entry.Title;
+                    Control.Hint = picker.Title;
                     
                     Control.SetGravity(GravityFlags.Center);
 
                     #region Bottom Line
-                    if (!entry.IsBottomLineVisible)
+                    if (!picker.IsBottomLineVisible)
                     {
                         Control.BackgroundTintMode = PorterDuff.Mode.Clear;
                     }
                     #region DownArrow
-                    if (entry.IsDownArrowVisible)
+                    if (picker.IsDownArrowVisible)
                     {
                         Control.Background = AddPickerStyles();
 
@@ -68,9 +68,9 @@ namespace RiskAssessmentApp.Droid.Renderers
             base.OnElementPropertyChanged(sender, e);
             if (Control != null)
             {
-                var entry = Element as CustomPicker;
+                var picker = Element as CustomPicker;
                 Control.HintEnabled = true;
-                Control.Hint = entry.Title;
+                Control.Hint = picker.Title;
             }
         }
 

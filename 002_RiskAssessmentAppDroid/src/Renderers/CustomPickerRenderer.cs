@@ -27,16 +27,16 @@ namespace RiskAssessmentApp.Droid.Renderers
             {
                 if (Control != null)
                 {
-                    var entry = Element as CustomPicker;
+                    var picker = Element as CustomPicker;
                     Control.Gravity = GravityFlags.Center;
 
                     #region Bottom Line
-                    if (!entry.IsBottomLineVisible)
+                    if (!picker.IsBottomLineVisible)
                     {
                         Control.BackgroundTintMode = PorterDuff.Mode.Clear;
                     }
                     #region DownArrow
-                    if (entry.IsDownArrowVisible)
+                    if (picker.IsDownArrowVisible)
                     {
                         Control.Background = AddPickerStyles();
 
