@@ -144,6 +144,7 @@ namespace Android.OS
 
     public enum BuildVersionCodes
     {
+        M = 23,
         Tiramisu = 33
     }
 

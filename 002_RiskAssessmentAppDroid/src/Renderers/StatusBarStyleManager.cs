@@ -11,7 +11,7 @@ namespace RiskAssessmentApp.Droid.Renderers
     {
         public void SetHexTheme()
         {
-            if ((int)Build.VERSION.SdkInt >= 23)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
                 Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
                 {
@@ -23,7 +23,7 @@ namespace RiskAssessmentApp.Droid.Renderers
         }
         public void SetWhiteTheme()
         {
-            if ((int)Build.VERSION.SdkInt >= 23)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
                 Xamarin.Forms.Device.BeginInvokeOnMainThread( () =>
                 {
