@@ -55,9 +55,9 @@ namespace RiskAssessmentApp.Views
                     Content.Margin = safeAreaInsets;
                 }
             }
-            catch(Exception msg)
+            catch(Exception ex)
             {
-                Console.WriteLine("Error -" + msg.Message);
+                Console.WriteLine("Error -" + ex.Message);
             }
         }
 
