@@ -122,9 +122,9 @@ namespace RiskAssessmentApp.Views.popup
             Grid.SetColumnSpan(dateStackLayout, 2);
             dateStackLayout.SetBinding(VisualElement.IsEnabledProperty, new Binding("IsActionControlEnabled"));
 
-            var ActiondueDatePicker = new DatePicker
+            var actionDueDatePicker = new DatePicker
             {
-                StyleId = "ActiondueDatePicker"
+                StyleId = "actionDueDatePicker"
             };
 
             var dateGrid = new Grid
@@ -133,7 +133,7 @@ namespace RiskAssessmentApp.Views.popup
             };
             var dateTap = new TapGestureRecognizer();
             dateTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.OpenActionDatePickerCommand", source: this));
-            dateTap.CommandParameter = ActiondueDatePicker;
+            dateTap.CommandParameter = actionDueDatePicker;
             dateGrid.GestureRecognizers.Add(dateTap);
             dateGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
             dateGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
@@ -175,8 +175,8 @@ namespace RiskAssessmentApp.Views.popup
             {
                 IsVisible = false
             };
-            ActiondueDatePicker.SetBinding(DatePicker.DateProperty, new Binding("HazardDueDate"));
-            pickerStack.Children.Add(ActiondueDatePicker);
+            actionDueDatePicker.SetBinding(DatePicker.DateProperty, new Binding("HazardDueDate"));
+            pickerStack.Children.Add(actionDueDatePicker);
             dateStackLayout.Children.Add(pickerStack);
 
             var separator = new BoxView
