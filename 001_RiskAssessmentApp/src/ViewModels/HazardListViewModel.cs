@@ -402,13 +402,13 @@ namespace RiskAssessmentApp.ViewModels
                 this.RaisePropertyChanged(() => AddedDueDate);
             }
         }
-        private string addedDutedateText;
+        private string addedDueDateText;
         public string AddedDueDateText
         {
-            get { return addedDutedateText; }
+            get { return addedDueDateText; }
             set
             {
-                addedDutedateText = value;
+                addedDueDateText = value;
                 this.RaisePropertyChanged(() => AddedDueDateText);
             }
         }
@@ -482,14 +482,14 @@ namespace RiskAssessmentApp.ViewModels
                 this.RaisePropertyChanged(() => ActionSaveButtonText);
             }
         }
-        private int medialListHeight;
-        public int MedialListHeight
+        private int mediaListHeight;
+        public int MediaListHeight
         {
-            get { return medialListHeight; }
+            get { return mediaListHeight; }
             set
             {
-                medialListHeight = value;
-                this.RaisePropertyChanged(() => MedialListHeight);
+                mediaListHeight = value;
+                this.RaisePropertyChanged(() => MediaListHeight);
             }
         }
         private bool isAddAttachmentTapped;
@@ -934,7 +934,7 @@ namespace RiskAssessmentApp.ViewModels
         /// Resets the action fields after each add or update. The due date text uses the same
         /// format as everywhere else.
         /// </summary>
-        async Task ClearAddHazarActionData()
+        async Task ClearAddHazardActionData()
         {
             AddedAction = string.Empty;
             AddedPerson = string.Empty;
@@ -2196,7 +2196,7 @@ namespace RiskAssessmentApp.ViewModels
                         await CalculateActionListHeight(HazardActionSource, false);
                         await PopupNavigation.Instance.PopAllAsync();
 
-                        await ClearAddHazarActionData();
+                        await ClearAddHazardActionData();
                     }
                     else if (ActionSaveButtonText == "Update")
                     {
@@ -2218,7 +2218,7 @@ namespace RiskAssessmentApp.ViewModels
                         HazardActionModelData = null;
                         await PopupNavigation.Instance.PopAllAsync();
 
-                        await ClearAddHazarActionData();
+                        await ClearAddHazardActionData();
                     }
                 });
             }
@@ -2379,12 +2379,12 @@ namespace RiskAssessmentApp.ViewModels
             {
                 // Each attachment row takes 65 units of height. For example, 4 attachments give
                 // 260.
-                MedialListHeight = hazardMediaSourceList.Count * 65;
+                MediaListHeight = hazardMediaSourceList.Count * 65;
 
             }
             else
             {
-                MedialListHeight = 0;
+                MediaListHeight = 0;
             }
         }
         /// <summary>
