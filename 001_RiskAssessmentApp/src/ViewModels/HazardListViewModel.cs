@@ -1445,11 +1445,11 @@ namespace RiskAssessmentApp.ViewModels
         /// <summary>
         /// This command is to close popup of add activity popup
         /// </summary>
-        public ICommand ClosePopupcommand => new Command(async () => await ClosePopupcommandEvent());
+        public ICommand CloseActivityPopupCommand => new Command(async () => await CloseActivityPopupCommandEvent());
         /// <summary>
         /// This command is to close popup add activity popup
         /// </summary>
-        async Task ClosePopupcommandEvent()
+        async Task CloseActivityPopupCommandEvent()
         {
             try
             {

@@ -16,7 +16,7 @@ namespace RiskAssessmentApp.Views.popup
             try
             {
                 InitializeComponent();
-                // The XAML binds ActivityName, SaveActivityCommand and ClosePopupcommand, so the
+                // The XAML binds ActivityName, SaveActivityCommand and CloseActivityPopupCommand, so the
                 // given view model must expose all three.
                 BindingContext = hazardListViewModel;
             }
