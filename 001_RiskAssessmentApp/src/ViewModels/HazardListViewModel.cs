@@ -739,10 +739,10 @@ namespace RiskAssessmentApp.ViewModels
                     // Only hazard records whose ReferenceId equals this assessment's Id belong to
                     // it. The Id is the one loaded for editing, or the Guid created in the
                     // constructor.
-                    var tempData = data.Where(x => x.ReferenceId == RiskAssessmentModelData.Id).ToList();
-                    if (tempData != null && tempData.Count > 0)
+                    var assessmentRecords = data.Where(x => x.ReferenceId == RiskAssessmentModelData.Id).ToList();
+                    if (assessmentRecords != null && assessmentRecords.Count > 0)
                     {
-                        foreach (var item in tempData)
+                        foreach (var item in assessmentRecords)
                         {
                             var record = new HazardMainModel();
                             record.MainId = item.MainId;
@@ -752,11 +752,11 @@ namespace RiskAssessmentApp.ViewModels
                             record.ActivityName = item.ActivityName;
                             // Each record stores its hazards as one JSON list. An empty or missing
                             // JSON gives the activity an empty hazard list.
-                            var subrecordData = string.IsNullOrEmpty(item.HazardJsonList) ? null : JsonConvert.DeserializeObject<List<HazardListModel>>(item.HazardJsonList);
-                            if (subrecordData != null && subrecordData.Count > 0)
+                            var storedHazards = string.IsNullOrEmpty(item.HazardJsonList) ? null : JsonConvert.DeserializeObject<List<HazardListModel>>(item.HazardJsonList);
+                            if (storedHazards != null && storedHazards.Count > 0)
                             {
-                                var temprecord = record.HazardList = new ObservableCollection<HazardListModel>();
-                                foreach (var subitem in subrecordData)
+                                var hazardList = record.HazardList = new ObservableCollection<HazardListModel>();
+                                foreach (var subitem in storedHazards)
                                 {
                                     if (MatrixList != null && MatrixList.Count > 0)
                                     {
@@ -771,18 +771,18 @@ namespace RiskAssessmentApp.ViewModels
                                         }
                                     }
                                     subitem.Status = await GetStatusOfHazard(subitem);
-                                    foreach (var subitemtemp in subitem.HazardActionList ?? new ObservableCollection<HazardActionModel>())
+                                    foreach (var hazardAction in subitem.HazardActionList ?? new ObservableCollection<HazardActionModel>())
                                     {
                                         // Due dates are persisted only as text and rebuilt here
                                         // with the same Constants.dateFormat and invariant culture
                                         // used when they are written. A change to either side must
                                         // be made on both. An empty text becomes today's date.
-                                        subitemtemp.HazardDueDate = string.IsNullOrEmpty(subitemtemp.HazardDueDateText) ? DateTime.Now.Date : DateTime.ParseExact(subitemtemp.HazardDueDateText, Constants.dateFormat, CultureInfo.InvariantCulture);
+                                        hazardAction.HazardDueDate = string.IsNullOrEmpty(hazardAction.HazardDueDateText) ? DateTime.Now.Date : DateTime.ParseExact(hazardAction.HazardDueDateText, Constants.dateFormat, CultureInfo.InvariantCulture);
                                     }
                                     // The list holds a copy of each stored hazard with null action
                                     // and media lists replaced by empty collections. Bindings can
                                     // then rely on both being non-null.
-                                    temprecord.Add(new HazardListModel
+                                    hazardList.Add(new HazardListModel
                                     {
                                         HazardActionList = subitem.HazardActionList == null ? new ObservableCollection<HazardActionModel>() : subitem.HazardActionList,
                                         Status = subitem.Status,
@@ -805,7 +805,7 @@ namespace RiskAssessmentApp.ViewModels
                                         HazardTypeOptionValue = subitem.HazardTypeOptionValue
                                     });
                                 }
-                                record.HazardList = temprecord;
+                                record.HazardList = hazardList;
                             }
                             else
                             {
@@ -948,7 +948,7 @@ namespace RiskAssessmentApp.ViewModels
 
         /// <summary>
         /// This command show hazard edit / del option popup
-        /// </summary>/// 
+        /// </summary>
         public ICommand OpenEditDelHazardOptionCommand => new Command(OpenEditDelHazardOptionAction);
 
         /// <summary>
@@ -978,9 +978,9 @@ namespace RiskAssessmentApp.ViewModels
                 SelectedHazard = null;
 
             }
-            catch (System.Exception exx)
+            catch (System.Exception ex)
             {
-                WriteExceptionToConsole(exx);
+                WriteExceptionToConsole(ex);
             }
         }
 
@@ -1053,13 +1053,13 @@ namespace RiskAssessmentApp.ViewModels
         /// Closes any open popup first so only the edit/delete activity popup is shown. The
         /// activity id is recorded for the delete command.
         /// </summary>
-        private async Task EditDeleteActivityCommandAction(object obj)
+        private async Task EditDeleteActivityCommandAction(object parameter)
         {
             try
             {
                 await SingleRun(async () =>
                 {
-                    var hazardModel = obj as HazardMainModel;
+                    var hazardModel = parameter as HazardMainModel;
                     if (PopupNavigation.Instance.PopupStack.Count > 0)
                     {
                         await PopupNavigation.Instance.PopAllAsync();
@@ -1082,18 +1082,18 @@ namespace RiskAssessmentApp.ViewModels
             }
         }
 
-        async void DeleteActivityCommandAction(object obj)
+        async void DeleteActivityCommandAction(object parameter)
         {
             // Removes the activity from the visible list and the database, reloads, then clears
             // the selection back to 0.
             if (HazardListSource != null && HazardListSource.Count > 0 && SelectedActivityId != 0)
             {
-                var temprecord = HazardListSource.Where(x => x.ActivityId == SelectedActivityId).FirstOrDefault();
-                if (temprecord != null)
+                var activityRecord = HazardListSource.Where(x => x.ActivityId == SelectedActivityId).FirstOrDefault();
+                if (activityRecord != null)
                 {
-                    HazardListSource.Remove(temprecord);
+                    HazardListSource.Remove(activityRecord);
                 }
-                await App.Database.DeleteHazardListing(temprecord);
+                await App.Database.DeleteHazardListing(activityRecord);
                 await GetLocalData();
                 SelectedActivityId = 0;
                 if (PopupNavigation.Instance.PopupStack.Count > 0)
