@@ -1228,7 +1228,7 @@ namespace RiskAssessmentApp.ViewModels
                                 if (subitem.SubId == SelectedHazard.SubId)
                                 {
                                     item.HazardList.Remove(subitem);
-                                    item.HazardJsonList = JsonConvert.SerializeObject(item.HazardList, Formatting.Indented).ToString();
+                                    item.HazardJsonList = JsonConvert.SerializeObject(item.HazardList, Formatting.Indented);
                                     // An activity with hazards left is updated, and an empty one
                                     // is deleted. A record without an activity always holds a
                                     // single hazard, so it is deleted.
@@ -1999,7 +1999,7 @@ namespace RiskAssessmentApp.ViewModels
                             // The whole activity's hazard list is serialized into one JSON column
                             // and written back with an update, because the activity row already
                             // exists.
-                            hazardmodel.HazardJsonList = JsonConvert.SerializeObject(ActivityOfCurrentItem.HazardList).ToString();
+                            hazardmodel.HazardJsonList = JsonConvert.SerializeObject(ActivityOfCurrentItem.HazardList);
                             await App.Database.UpdateHazardListing(hazardmodel);
                             // Replaces the HazardList of the matching entry in HazardListSource
                             // with the list just serialized.
@@ -2052,7 +2052,7 @@ namespace RiskAssessmentApp.ViewModels
                                         // The record's list is serialized with the edited hazard
                                         // in place, then written back to the same row.
                                         hazardmodel.HazardList = subitem.HazardList;
-                                        hazardmodel.HazardJsonList = JsonConvert.SerializeObject(hazardmodel.HazardList, Formatting.Indented).ToString();
+                                        hazardmodel.HazardJsonList = JsonConvert.SerializeObject(hazardmodel.HazardList, Formatting.Indented);
                                         hazardmodel.MainId = subitem.MainId;
                                         hazardmodel.ActivityId = subitem.ActivityId;
                                         await App.Database.UpdateHazardListing(hazardmodel);
@@ -2096,7 +2096,7 @@ namespace RiskAssessmentApp.ViewModels
                                 StatusImage = tempListItem.StatusImage,
                                 StatusImageName = tempListItem.StatusImageName,
                             });
-                            hazardmodel.HazardJsonList = JsonConvert.SerializeObject(hazardmodel.HazardList, Formatting.Indented).ToString();
+                            hazardmodel.HazardJsonList = JsonConvert.SerializeObject(hazardmodel.HazardList, Formatting.Indented);
                             await App.Database.SaveHazardListing(hazardmodel);
                             HazardListSource.Add(hazardmodel);
                         }
@@ -2429,26 +2429,22 @@ namespace RiskAssessmentApp.ViewModels
         /// <summary>
         /// This command is associated with open action date picker tap
         /// </summary>
-        public ICommand OpenActionDatePickerCommand => new Command<DatePicker>(async (DatePicker control) =>
+        public ICommand OpenActionDatePickerCommand => new Command<DatePicker>(async (DatePicker picker) =>
         {
             try
             {
                 await SingleRun(async () =>
                 {
-                    if (control == null)
+                    if (picker == null)
                     {
                         return;
                     }
                     // Focusing the picker opens it. The handler below picks up the chosen date
                     // when it closes.
-                    var picker = control as DatePicker;
-                    if (picker != null)
-                    {
-                        picker.Focus();
-                        // Each tap adds the handler again, and every handler writes the picked
-                        // date into HazardActionModelData.
-                        picker.Unfocused += PickerControl_Unfocused;
-                    }
+                    picker.Focus();
+                    // Each tap adds the handler again, and every handler writes the picked
+                    // date into HazardActionModelData.
+                    picker.Unfocused += PickerControl_Unfocused;
                 });
             }
             catch (Exception ex)
