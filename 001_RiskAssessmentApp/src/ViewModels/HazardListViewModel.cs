@@ -629,11 +629,11 @@ namespace RiskAssessmentApp.ViewModels
 
         /// <summary>
         /// Settings must load before local data. Hazard ratings and status images are looked up in
-        /// MatrixList, which GetSettingDataFromAPI fills.
+        /// MatrixList, which GetLocalSettingData fills.
         /// </summary>
         private async Task LoadData()
         {
-            await GetSettingDataFromAPI();
+            await GetLocalSettingData();
             await GetLocalData();
         }
         /// <summary>
@@ -641,7 +641,7 @@ namespace RiskAssessmentApp.ViewModels
         /// deserializing throws, the pickers and matrix keep the empty collections from the
         /// constructor.
         /// </summary>
-        async Task GetSettingDataFromAPI()
+        async Task GetLocalSettingData()
         {
             try
             {
