@@ -20,7 +20,7 @@ namespace RiskAssessmentApp.Views
             try
             {
                 InitializeComponent();
-                HazardListData.ItemTemplate = new DataTemplate(CreateActivityCell);
+                HazardListView.ItemTemplate = new DataTemplate(CreateActivityCell);
                 _riskAssessmentModel = riskAssessmentModel;
                 hazardListViewModel = new HazardListViewModel(this, riskAssessmentModel);
                 if (!safeAreaSetInitially)
