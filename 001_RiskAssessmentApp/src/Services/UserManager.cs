@@ -160,7 +160,7 @@ namespace RiskAssessmentApp.Services
             return (serviceResponse, _returnValue);
         }
 
-        public async Task<(ServiceResponseHeader requestmsg, RiskAppSettingsResponseModel response)>
+        public async Task<(ServiceResponseHeader responseHeader, RiskAppSettingsResponseModel response)>
         GetAppSettings(RiskAppSettingsRequestModel request, CancellationToken cancellationToken)
         {
             ServiceResponseHeader serviceResponse = new ServiceResponseHeader();
@@ -405,15 +405,11 @@ namespace RiskAssessmentApp.Services
 
             RestApiUtils rest = new RestApiUtils(Constants.BaseUrl);
 
-
-            // Serialized once up front, so the posted JSON reflects the request as it stands at
-            // this point.
-            var send_jSon = request.Serialize();
             ServiceRequest serviceRequest = new ServiceRequest()
             {
                 Authorization = Constants.UserDeviceGuid,
                     App_Version = Constants.App_Version,
-                    Content = new System.Net.Http.StringContent(send_jSon, System.Text.Encoding.UTF8, "application/json"),
+                    Content = new System.Net.Http.StringContent(request.Serialize(), System.Text.Encoding.UTF8, "application/json"),
                     RequestMethod = RequestMethodTypes.Post,
                     RequestUrl = Constants.SubmitAssessment
             };
@@ -472,12 +468,11 @@ namespace RiskAssessmentApp.Services
             // The only call that builds RestApiUtils with the extra true argument.
             RestApiUtils rest = new RestApiUtils(Constants.BaseUrl, true);
 
-            var send_jSon = request.Serialize();
             ServiceRequest serviceRequest = new ServiceRequest()
             {
                 Authorization = Constants.UserDeviceGuid,
                     App_Version = Constants.App_Version,
-                    Content = new System.Net.Http.StringContent(send_jSon, System.Text.Encoding.UTF8, "application/json"),
+                    Content = new System.Net.Http.StringContent(request.Serialize(), System.Text.Encoding.UTF8, "application/json"),
                     RequestMethod = RequestMethodTypes.Post,
                     RequestUrl = Constants.SubmitImage
             };

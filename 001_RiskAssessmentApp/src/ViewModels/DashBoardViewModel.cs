@@ -601,16 +601,16 @@ namespace RiskAssessmentApp.ViewModels
                         {
                             RiskAppSettingsRequestModel incidentRequest = new RiskAppSettingsRequestModel();
 
-                            (ServiceResponseHeader requestmsg, RiskAppSettingsResponseModel response) requestResult = await UserManager.Instance.GetAppSettings(incidentRequest, cts.Token);
+                            (ServiceResponseHeader responseHeader, RiskAppSettingsResponseModel response) requestResult = await UserManager.Instance.GetAppSettings(incidentRequest, cts.Token);
 
                             // A transport error is checked before the success flag, so its message
                             // is shown even if a response object also came back. Nothing is saved
                             // on this path, or when IsSuccess is false, so the next call tries the
                             // download again.
-                            if (requestResult.requestmsg != null && requestResult.requestmsg.ErrorException != null)
+                            if (requestResult.responseHeader != null && requestResult.responseHeader.ErrorException != null)
                             {
                                 UserDialogs.Instance.HideLoading();
-                                await m_View.DisplayAlert("App Settings Alert", requestResult.requestmsg.ErrorException.Message, "Ok");
+                                await m_View.DisplayAlert("App Settings Alert", requestResult.responseHeader.ErrorException.Message, "Ok");
                             }
                             else if (requestResult.response != null && requestResult.response.IsSuccess)
                             {
