@@ -23,7 +23,7 @@ namespace RiskAssessmentApp
         /// <summary>
         /// Until it is assigned, this holds 0, which is neither Landscape (1) nor Portrait (2).
         /// </summary>
-        public static ScreenModes GetScreenMode;
+        public static ScreenModes ScreenMode;
         public static int ScreenWidth = 0;
         public static int ScreenHeight = 0;
         public static int ScreenWidthPoints = 0;
@@ -69,7 +69,7 @@ namespace RiskAssessmentApp
             MainPage = new NavigationPage(new LoginPage());
         }
 
-        private async void Getlocation()
+        private async void GetLocation()
         {
             try
             {
@@ -209,10 +209,10 @@ namespace RiskAssessmentApp
                 var users = await Database.GetUsersAsync();
                 if (Application.Current.Properties.ContainsKey("AccountID"))
                 {
-                    var AccountID = Application.Current.Properties["AccountID"].ToString();
+                    var accountId = Application.Current.Properties["AccountID"].ToString();
                     // Matched by exact string comparison. If no user matches, FirstOrDefault gives
                     // null and the app falls back to full login.
-                    var user = users.Where(x => x.AccountId == AccountID).FirstOrDefault();
+                    var user = users.Where(x => x.AccountId == accountId).FirstOrDefault();
                     if (user != null)
                     {
                         // PIN login is offered only when the remembered user's

@@ -30,9 +30,9 @@ namespace RiskAssessmentApp.ViewModels
             m_View = view;
         }
 
-        public BaseViewModel(MasterDetailPage m_masterView)
+        public BaseViewModel(MasterDetailPage masterView)
         {
-            m_MasterView = m_masterView;
+            m_MasterView = masterView;
         }
 
         protected void RaisePropertyChanged(string property)
@@ -107,9 +107,9 @@ namespace RiskAssessmentApp.ViewModels
         /// <summary>
         /// Maps scores 1 to 5 to icons from low to high. Any other score gives an empty string.
         /// </summary>
-        public async Task<string> HazardStatusImage(int scroreValue)
+        public async Task<string> HazardStatusImage(int scoreValue)
         {
-            switch (scroreValue)
+            switch (scoreValue)
             {
 
                 case 1:
