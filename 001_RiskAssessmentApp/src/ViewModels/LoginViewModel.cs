@@ -86,14 +86,14 @@ namespace RiskAssessmentApp.ViewModels
                 // Runs from the login page's constructor while App is still being built: yield
                 // first, so the PIN page set below is not overwritten by App's own MainPage.
                 await Task.Yield();
-                var UserModelList = await App.Database.GetUsersAsync();
-                if (UserModelList != null)
+                var users = await App.Database.GetUsersAsync();
+                if (users != null)
                 {
                     if (Xamarin.Forms.Application.Current.Properties.ContainsKey("AccountID"))
                     {
-                        var AccountID = Xamarin.Forms.Application.Current.Properties["AccountID"].ToString();
+                        var accountId = Xamarin.Forms.Application.Current.Properties["AccountID"].ToString();
 
-                        var userModel = UserModelList.Where(x => x.AccountId == AccountID).FirstOrDefault();
+                        var userModel = users.Where(x => x.AccountId == accountId).FirstOrDefault();
 
                         if (userModel != null && userModel.IsMemInfoAnswerValid)
                         {
@@ -254,28 +254,28 @@ namespace RiskAssessmentApp.ViewModels
                     else
                     if (loginResponse.IsSuccess && loginResponse.credentialsValid == "Y")
                     {
-                        var email = new UserModel()
+                        var user = new UserModel()
                         {
                             UserName = Username,
                         };
                         if (UserModelResponse != null)
                         {
-                            email.AccountId =  UserModelResponse.AccountId;
-                            email.MemInfoQuestion =  UserModelResponse.MemInfoQuestion;
-                            email.SSOUser =  UserModelResponse.SSOUser;
-                            email.UserDeviceGuid =  UserModelResponse.UserDeviceGuid;
-                            email.EmailID =  UserModelResponse.EmailID;
-                            email.UserName =  UserModelResponse.UserName;
-                            email.FirstName =  UserModelResponse.FirstName;
-                            email.LastName =  UserModelResponse.LastName;
+                            user.AccountId =  UserModelResponse.AccountId;
+                            user.MemInfoQuestion =  UserModelResponse.MemInfoQuestion;
+                            user.SSOUser =  UserModelResponse.SSOUser;
+                            user.UserDeviceGuid =  UserModelResponse.UserDeviceGuid;
+                            user.EmailID =  UserModelResponse.EmailID;
+                            user.UserName =  UserModelResponse.UserName;
+                            user.FirstName =  UserModelResponse.FirstName;
+                            user.LastName =  UserModelResponse.LastName;
                         }
 
-                        var UserModelList = await App.Database.GetUsersAsync();
-                        if (UserModelList != null && UserModelList.Count > 0)
+                        var users = await App.Database.GetUsersAsync();
+                        if (users != null && users.Count > 0)
                         {
                             await App.Database.DeleteUserAsync();
                         }
-                        await App.Database.SaveUserAsync(email);
+                        await App.Database.SaveUserAsync(user);
                         await m_View.Navigation.PushAsync(new CheckMemInfoPage());
                     }
                     else
@@ -307,7 +307,7 @@ namespace RiskAssessmentApp.ViewModels
         {
             try
             {
-                if (!ValidateUaseNameAction())
+                if (!ValidateUserNameAction())
                     return;
 
                 UserDialogs.Instance.ShowLoading();
@@ -407,7 +407,7 @@ namespace RiskAssessmentApp.ViewModels
             }
         }
 
-        bool ValidateUaseNameAction()
+        bool ValidateUserNameAction()
         {
             try
             {
@@ -434,7 +434,7 @@ namespace RiskAssessmentApp.ViewModels
             });
         }
 
-        private async Task CheckMemInfo(string ScannedText)
+        private async Task CheckMemInfo(string scannedText)
         {
             try
             {
@@ -445,7 +445,7 @@ namespace RiskAssessmentApp.ViewModels
                     {
                         var checkMemInfoRequestModel = new CheckMemInfoRequestModel()
                         {
-                            memInfo = ScannedText
+                            memInfo = scannedText
                         };
 
                         var (checkMemInfoResult, checkMemInfoResponse) = await UserManager.Instance.CheckMemInfo(checkMemInfoRequestModel, cts.Token);
@@ -486,7 +486,7 @@ namespace RiskAssessmentApp.ViewModels
             UserDialogs.Instance.HideLoading();
         }
 
-        public async void ScanResultCommandAction(object obj)
+        public async void ScanResultCommandAction(object parameter)
         {
         }
     }
