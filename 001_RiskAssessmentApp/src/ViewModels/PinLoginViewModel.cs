@@ -16,25 +16,25 @@ namespace RiskAssessmentApp.ViewModels
     public class PinLoginViewModel : BaseViewModel
     {
         #region private fields
-        private bool isLogoutVisble;
+        private bool isLogoutVisible;
         #endregion
 
         #region Constructor
         public PinLoginViewModel(ContentPage view) : base(view)
         {
-            var userModelLocal = App.Database.GetUsersAsync().Result;
+            var localUsers = App.Database.GetUsersAsync().Result;
 
-            if (userModelLocal != null && userModelLocal.Count > 0)
+            if (localUsers != null && localUsers.Count > 0)
             {
-                var userlocal = userModelLocal.FirstOrDefault();
+                var localUser = localUsers.FirstOrDefault();
 
-                if (string.IsNullOrEmpty(userlocal.LoginPin))
+                if (string.IsNullOrEmpty(localUser.LoginPin))
                 {
-                    IsLogoutVisble = false;
+                    IsLogoutVisible = false;
                 }
                 else
                 {
-                    IsLogoutVisble = true;
+                    IsLogoutVisible = true;
                 }
             }
         }
@@ -58,12 +58,12 @@ namespace RiskAssessmentApp.ViewModels
         }
         #endregion
 
-        #region private methods
+        #region Methods
 
         /// <summary>
         /// Gets the Location, if not already set
         /// </summary>
-        private async void Getlocation()
+        private async void GetLocation()
         {
             if (Constants.CurrentLocation == null)
             {
@@ -85,7 +85,7 @@ namespace RiskAssessmentApp.ViewModels
 
         }
 
-        private async void BackCommandAction(object obj)
+        private async void BackCommandAction(object parameter)
         {
             try
             {
@@ -104,11 +104,11 @@ namespace RiskAssessmentApp.ViewModels
         {
             try
             {
-                var userModelLocal = App.Database.GetUsersAsync().Result;
-                if (userModelLocal != null)
+                var localUsers = App.Database.GetUsersAsync().Result;
+                if (localUsers != null)
                 {
                     var accountID = Application.Current.Properties["AccountID"].ToString();
-                    Constants.UserDeviceGuid = userModelLocal.Where(x => x.AccountId == accountID).FirstOrDefault().UserDeviceGuid;
+                    Constants.UserDeviceGuid = localUsers.Where(x => x.AccountId == accountID).FirstOrDefault().UserDeviceGuid;
                 }
             }
             catch (Exception ex)
@@ -135,9 +135,9 @@ namespace RiskAssessmentApp.ViewModels
                         {
                         };
 
-                        var (APIResponseHeader, result) = await UserManager.Instance.GetAppSettings(requestInput, cts.Token);
+                        var (responseHeader, result) = await UserManager.Instance.GetAppSettings(requestInput, cts.Token);
 
-                        if (APIResponseHeader != null && APIResponseHeader.ErrorException != null)
+                        if (responseHeader != null && responseHeader.ErrorException != null)
                         {
                             UserDialogs.Instance.HideLoading();
                             return;
@@ -179,7 +179,7 @@ namespace RiskAssessmentApp.ViewModels
         {
             try
             {
-                if (IsLogoutVisble)
+                if (IsLogoutVisible)
                 {
                     UserDialogs.Instance.ShowLoading();
                     await SingleRun(async () =>
@@ -214,9 +214,9 @@ namespace RiskAssessmentApp.ViewModels
                         await m_View.DisplayAlert("Login Alert", "Please enter valid Pin!", "Ok");
                         return;
                     }
-                    var userModelLocal = await App.Database.GetUsersAsync();
+                    var localUsers = await App.Database.GetUsersAsync();
                     var accountID = Application.Current.Properties["AccountID"].ToString();
-                    var user = userModelLocal.Where(x => x.AccountId == accountID).FirstOrDefault();
+                    var user = localUsers.Where(x => x.AccountId == accountID).FirstOrDefault();
                     if (string.IsNullOrEmpty(user.LoginPin))
                     {
                         user.LoginPin = LoginPin;
@@ -251,14 +251,14 @@ namespace RiskAssessmentApp.ViewModels
         }
         #endregion
 
-        #region Propperties
+        #region Properties
         public CancellationTokenSource cts { get; set; }
-        public bool IsLogoutVisble
+        public bool IsLogoutVisible
         {
-            get { return isLogoutVisble; }
+            get { return isLogoutVisible; }
             set
             {
-                SetProperty(ref isLogoutVisble, value);
+                SetProperty(ref isLogoutVisible, value);
             }
         }
         #endregion
