@@ -50,8 +50,8 @@ namespace RiskAssessmentApp.ViewModels
                 {
                     if (Xamarin.Forms.Application.Current.Properties.ContainsKey("AccountID"))
                     {
-                        var AccountID = Xamarin.Forms.Application.Current.Properties["AccountID"].ToString();
-                        var userModelData = users.Where(x => x.AccountId == AccountID).FirstOrDefault();
+                        var accountId = Xamarin.Forms.Application.Current.Properties["AccountID"].ToString();
+                        var userModelData = users.Where(x => x.AccountId == accountId).FirstOrDefault();
                         if (userModelData != null)
                         {
                             QuestionText = userModelData.MemInfoQuestion;
@@ -83,14 +83,14 @@ namespace RiskAssessmentApp.ViewModels
         {
             if (!string.IsNullOrEmpty(answerText))
             {
-                await CheckMemInfoForSettigs(answerText);
+                await CheckMemInfoForSettings(answerText);
             }
             else
             {
                 await m_View.DisplayAlert("Answer Alert", "Please enter answer first.", "Ok");
             }
         }
-        private async Task CheckMemInfoForSettigs(string MemInfoQuestionAnswer)
+        private async Task CheckMemInfoForSettings(string memInfoAnswer)
         {
             try
             {
@@ -101,23 +101,23 @@ namespace RiskAssessmentApp.ViewModels
                     {
                         var requestModelData = new CheckMemInfoRequestModel
                         {                        
-                            memInfo = MemInfoQuestionAnswer,
+                            memInfo = memInfoAnswer,
                         };
-                        var userModelResult = await UserManager.Instance.CheckMemInfo(requestModelData, cts.Token);
+                        var checkMemInfoResult = await UserManager.Instance.CheckMemInfo(requestModelData, cts.Token);
                         UserDialogs.Instance.HideLoading();
-                        if (userModelResult.ResponseHeaderData.ErrorException != null)
+                        if (checkMemInfoResult.ResponseHeaderData.ErrorException != null)
                         {
-                            await m_View.DisplayAlert("Security Info Alert", userModelResult.ResponseHeaderData.ErrorException.Message, "Ok");
+                            await m_View.DisplayAlert("Security Info Alert", checkMemInfoResult.ResponseHeaderData.ErrorException.Message, "Ok");
                         }
                         else
                         {
-                            if (userModelResult.ResponseData.IsSuccess)
+                            if (checkMemInfoResult.ResponseData.IsSuccess)
                             {
-                                if (userModelResult.ResponseData.credentialsValid.ToLower() == "y")
+                                if (checkMemInfoResult.ResponseData.credentialsValid.ToLower() == "y")
                                 {
                                     var users = await App.Database.GetUsersAsync();
-                                    var AccountID = Xamarin.Forms.Application.Current.Properties["AccountID"].ToString();
-                                    var existUser = users.Where(x => x.AccountId == AccountID).FirstOrDefault();
+                                    var accountId = Xamarin.Forms.Application.Current.Properties["AccountID"].ToString();
+                                    var existUser = users.Where(x => x.AccountId == accountId).FirstOrDefault();
                                     existUser.IsMemInfoAnswerValid = true;
                                     await App.Database.SaveUserAsync(existUser);
                                     await m_View.Navigation.PushAsync(new PinLoginPage());
@@ -129,7 +129,7 @@ namespace RiskAssessmentApp.ViewModels
                             }
                             else
                             {
-                                await m_View.DisplayAlert("Security Info Alert.", userModelResult.ResponseData.ErrorMessage ?? userModelResult.ResponseData.ErrorEcxeption?.Message, "Ok");
+                                await m_View.DisplayAlert("Security Info Alert.", checkMemInfoResult.ResponseData.ErrorMessage ?? checkMemInfoResult.ResponseData.ErrorEcxeption?.Message, "Ok");
                             }
                         }                    
                     }

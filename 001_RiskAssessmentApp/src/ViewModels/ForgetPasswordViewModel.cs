@@ -40,7 +40,7 @@ namespace RiskAssessmentApp.ViewModels
         #endregion
 
         #region Delegates
-        async void BackCommandAction(object obj)
+        async void BackCommandAction(object parameter)
         {
             await SingleRun(async () =>
             {
