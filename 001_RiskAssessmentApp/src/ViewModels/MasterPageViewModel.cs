@@ -24,30 +24,30 @@ namespace RiskAssessmentApp.ViewModels
 
         public MasterPageViewModel(MasterDetailPage masterDetailPage) : base(masterDetailPage)
         {
-            FetchuserDetails();
+            FetchUserDetails();
         }
 
 
         #region Methods
-        private async void FetchuserDetails()
+        private async void FetchUserDetails()
         {
-            var takelocalUser = await App.Database.GetUsersAsync();
-            if (takelocalUser != null)
+            var localUsers = await App.Database.GetUsersAsync();
+            if (localUsers != null)
             {
                 if (Application.Current.Properties.ContainsKey("AccountID"))
                 {
-                    string AccountID = Application.Current.Properties["AccountID"].ToString();
-                    var logedUser = takelocalUser.Where(x => x.AccountId == AccountID).FirstOrDefault();
-                    if (logedUser == null)
+                    string accountId = Application.Current.Properties["AccountID"].ToString();
+                    var loggedUser = localUsers.Where(x => x.AccountId == accountId).FirstOrDefault();
+                    if (loggedUser == null)
                         return;
-                    if (!string.IsNullOrWhiteSpace(logedUser.FirstName + " " + logedUser.LastName))
+                    if (!string.IsNullOrWhiteSpace(loggedUser.FirstName + " " + loggedUser.LastName))
                     {
-                        UserFullName = logedUser.FirstName + " " + logedUser.LastName;
+                        UserFullName = loggedUser.FirstName + " " + loggedUser.LastName;
                     }
 
-                    if (!string.IsNullOrEmpty(logedUser.UserName))
+                    if (!string.IsNullOrEmpty(loggedUser.UserName))
                     {
-                        Designation = logedUser.UserName;
+                        Designation = loggedUser.UserName;
                     }
                 }
             }
@@ -163,16 +163,16 @@ namespace RiskAssessmentApp.ViewModels
 
         }
 
-        private void SelectedMenuItemCommandAction(object obj)
+        private void SelectedMenuItemCommandAction(object item)
         {
             try
             {
-                if (obj == null)
+                if (item == null)
                 {
                     return;
                 }
 
-                MenuItems menuItem = obj as MenuItems;
+                MenuItems menuItem = item as MenuItems;
                 NavigateFromMenu(menuItem);
             }
             catch (Exception ex)
