@@ -136,7 +136,7 @@ namespace RiskAssessmentApp.ViewModels
             {
                 selectedIncompleteData = value;
                 this.OnPropertyChanged(nameof(SelectedIncompleteData));
-                SelectedIncidentType = value?.AssessmentTitle;
+                SelectedAssessmentTitle = value?.AssessmentTitle;
             }
         }
 
@@ -151,14 +151,14 @@ namespace RiskAssessmentApp.ViewModels
             {
                 selectedUnSubmittedData = value;
                 this.OnPropertyChanged(nameof(SelectedUnSubmittedData));
-                SelectedIncidentType = value?.AssessmentTitle;
+                SelectedAssessmentTitle = value?.AssessmentTitle;
             }
         }
 
         /// <summary>
         /// The action popup's header shows the title of the assessment tapped last.
         /// </summary>
-        public string SelectedIncidentType { get; private set; }
+        public string SelectedAssessmentTitle { get; private set; }
 
         int totalNumberOfSubmittedRiskAssessments;
         public int TotalNumberOfSubmittedRiskAssessments
@@ -370,13 +370,13 @@ namespace RiskAssessmentApp.ViewModels
         /// opens so that the popup's edit and delete commands act on it. A parameter that is not a
         /// RiskAssessmentModel stores null.
         /// </summary>
-        async void IncompleteMenuClickedAction(object sender)
+        async void IncompleteMenuClickedAction(object item)
         {
             try
             {
                 await SingleRun(async () =>
                 {
-                    SelectedIncompleteData = sender as RiskAssessmentModel;
+                    SelectedIncompleteData = item as RiskAssessmentModel;
                     await PopupNavigation.Instance.PushAsync(new IncompleteAssessmentAction(this), true);
                 });
             }
@@ -386,13 +386,13 @@ namespace RiskAssessmentApp.ViewModels
             }
         }
 
-        async void UnSubmittedMenuClickedAction(object sender)
+        async void UnSubmittedMenuClickedAction(object item)
         {
             try
             {
                 await SingleRun(async () =>
                 {
-                    SelectedUnSubmittedData = sender as RiskAssessmentModel;
+                    SelectedUnSubmittedData = item as RiskAssessmentModel;
                     await PopupNavigation.Instance.PushAsync(new UnSubmittedAssessmentAction(this), true);
                 });
             }
@@ -488,7 +488,7 @@ namespace RiskAssessmentApp.ViewModels
         /// Broadcasts "OpenMenu" with this view model as the sender. Only subscribers registered
         /// for sender type object receive it.
         /// </summary>
-        void OpenMasterMenuCommandAction(object obj)
+        void OpenMasterMenuCommandAction(object parameter)
         {
             try
             {
@@ -515,45 +515,45 @@ namespace RiskAssessmentApp.ViewModels
                 // match, the previous count is left unchanged rather than reset to 0.
                 if (usersList != null && usersList.Count > 0 && Application.Current.Properties.ContainsKey("AccountID"))
                 {
-                    var AccountID = Application.Current.Properties["AccountID"].ToString();
-                    var existingUser = usersList.Where(x => x.AccountId == AccountID)?.FirstOrDefault();
+                    var accountId = Application.Current.Properties["AccountID"].ToString();
+                    var existingUser = usersList.Where(x => x.AccountId == accountId)?.FirstOrDefault();
                     if (existingUser != null)
                     {
                         TotalNumberOfSubmittedRiskAssessments = existingUser.SubmitAssessmnetCount;
                     }
                 }
 
-                var riskAssessmentModel = await App.Database.GetRiskAssessment();
+                var riskAssessments = await App.Database.GetRiskAssessment();
 
                 // Every stored assessment ends up in exactly one list: IsInComplete true goes to
                 // the incomplete list and false goes to the unsubmitted list.
-                var tempIncompleteList = riskAssessmentModel.Where(a => a.IsInComplete == true).ToList();
+                var incompleteList = riskAssessments.Where(a => a.IsInComplete == true).ToList();
                 
-                ListOfIncompleteGeneralAssessmentDetails = new ObservableCollection<RiskAssessmentModel>(tempIncompleteList);
+                ListOfIncompleteGeneralAssessmentDetails = new ObservableCollection<RiskAssessmentModel>(incompleteList);
 
-                if (tempIncompleteList != null && tempIncompleteList.Count > 0)
+                if (incompleteList != null && incompleteList.Count > 0)
                 {
                     IsIncompleteVisible = true;
                     // Each row is given 90 units, so 3 items give a height of 270. When the list
                     // is empty the old height is kept and the list is hidden instead.
-                    InCompleteListHeight = tempIncompleteList.Count * 90;
+                    InCompleteListHeight = incompleteList.Count * 90;
                 }
                 else
                 {
                     IsIncompleteVisible = false;
                 }
 
-                var tempSubmittedList = riskAssessmentModel.Where(a => a.IsInComplete == false).ToList();
+                var unsubmittedList = riskAssessments.Where(a => a.IsInComplete == false).ToList();
                 
-                ListOfUnSubmittedGeneralAssessmentDetails = new ObservableCollection<RiskAssessmentModel>(tempSubmittedList);
+                ListOfUnSubmittedGeneralAssessmentDetails = new ObservableCollection<RiskAssessmentModel>(unsubmittedList);
 
-                if (tempSubmittedList != null && tempSubmittedList.Count > 0)
+                if (unsubmittedList != null && unsubmittedList.Count > 0)
                 {
                     IsUnSubmittedVisible = true;
                     // Unlike the incomplete branch, the unsubmitted counter is reset to 0 when the
                     // list is empty.
-                    TotalNumberOfUnSubmittedRiskAssessments = tempSubmittedList.Count;
-                    UnsubmittedListHeight = tempSubmittedList.Count * 90;
+                    TotalNumberOfUnSubmittedRiskAssessments = unsubmittedList.Count;
+                    UnsubmittedListHeight = unsubmittedList.Count * 90;
                 }
                 else
                 {
@@ -599,9 +599,9 @@ namespace RiskAssessmentApp.ViewModels
                         // elsewhere while it runs. It is disposed when this block ends.
                         using (cts = new CancellationTokenSource())
                         {
-                            RiskAppSettingsRequestModel incidentRequest = new RiskAppSettingsRequestModel();
+                            RiskAppSettingsRequestModel settingsRequest = new RiskAppSettingsRequestModel();
 
-                            (ServiceResponseHeader responseHeader, RiskAppSettingsResponseModel response) requestResult = await UserManager.Instance.GetAppSettings(incidentRequest, cts.Token);
+                            (ServiceResponseHeader responseHeader, RiskAppSettingsResponseModel response) requestResult = await UserManager.Instance.GetAppSettings(settingsRequest, cts.Token);
 
                             // A transport error is checked before the success flag, so its message
                             // is shown even if a response object also came back. Nothing is saved
