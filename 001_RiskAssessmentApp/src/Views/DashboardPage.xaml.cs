@@ -11,14 +11,14 @@ namespace RiskAssessmentApp.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DashboardPage : ContentPage
     {
-        DashboardViewModel Binding;
+        DashboardViewModel viewModel;
         public DashboardPage()
         {
             try
             {
                 InitializeComponent();
-                Binding = new DashboardViewModel(this);
-                BindingContext = Binding;
+                viewModel = new DashboardViewModel(this);
+                BindingContext = viewModel;
                 if (!safeAreaSetInitially)
                 {
                     SetSafeAreaOnContentContainer();
@@ -40,11 +40,11 @@ namespace RiskAssessmentApp.Views
                 {
                     frameGray.Margin = new Thickness(0, 15, 0, 10);
                     CountStack.VerticalOptions = LayoutOptions.FillAndExpand;
-                    imageRow1.Height = new GridLength(0.5, GridUnitType.Star);
+                    imageRow.Height = new GridLength(0.5, GridUnitType.Star);
                 }
                 else
                 {
-                    imageRow1.Height = new GridLength(1.5, GridUnitType.Star);
+                    imageRow.Height = new GridLength(1.5, GridUnitType.Star);
                     CountStack.VerticalOptions = LayoutOptions.FillAndExpand;
                     if (Device.Idiom == TargetIdiom.Tablet)
                     {
@@ -65,8 +65,8 @@ namespace RiskAssessmentApp.Views
             {
                 base.OnAppearing();
                 DependencyService.Get<IStatusBarStyleManager>().SetHexTheme();
-                Binding.FetchIncidentData();
-                Binding.GetApplicationSettings();
+                viewModel.FetchIncidentData();
+                viewModel.GetApplicationSettings();
             }
             catch (Exception e) { Console.WriteLine("Error - " + e.Message); }
         }
