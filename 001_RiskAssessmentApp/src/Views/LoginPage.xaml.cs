@@ -51,7 +51,7 @@ namespace RiskAssessmentApp.Views
         {
             try
             {
-                bgImage.Source = ManageBackground.GetBackgroundImage(Height, (Width));
+                bgImage.Source = ManageBackground.GetBackgroundImage(Height, Width);
             }
             catch (Exception ex)
             {
