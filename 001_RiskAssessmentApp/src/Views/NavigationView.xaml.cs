@@ -40,9 +40,9 @@ namespace RiskAssessmentApp.Views
                     CreateNavigationView(bindable);
                 }
             }
-            catch (Exception exz)
+            catch (Exception ex)
             {
-                Console.WriteLine("Error -" + exz.Message);
+                Console.WriteLine("Error -" + ex.Message);
             }
         }
 
@@ -62,9 +62,9 @@ namespace RiskAssessmentApp.Views
                     CreateNavigationView(bindable);
                 }
             }
-            catch (Exception exz)
+            catch (Exception ex)
             {
-                Console.WriteLine("Error -" + exz.Message);
+                Console.WriteLine("Error -" + ex.Message);
             }
         }
 
@@ -80,11 +80,11 @@ namespace RiskAssessmentApp.Views
                     return;
                 }
 
-                int firstNumber = view.CurrentPageNumberCount;
+                int filledDots = view.CurrentPageNumberCount;
                 // Example: page 3 of 5 gives 3 filled dots, 2 outlined dots and the label "3/5".
                 // If the current page is past the total, this is negative and no outlined dots are
                 // added.
-                int secondNumber = view.NumberOfPagesCount - view.CurrentPageNumberCount;
+                int outlinedDots = view.NumberOfPagesCount - view.CurrentPageNumberCount;
 
                 string totalText = string.Format("{0}/{1}", view.CurrentPageNumberCount, view.NumberOfPagesCount);
 
@@ -92,7 +92,7 @@ namespace RiskAssessmentApp.Views
                 view.slPageIndicator.Children.Clear();
 
                 // The current page counts as completed, so its dot is filled.
-                for (int CurrentNumber = 1; CurrentNumber <= firstNumber; CurrentNumber++)
+                for (int dot = 1; dot <= filledDots; dot++)
                 {
                     Frame frame = new Frame()
                     {
@@ -104,7 +104,7 @@ namespace RiskAssessmentApp.Views
                     view.slPageIndicator.Children.Add(frame);
                 }
 
-                for (int CurrentNumber = 1; CurrentNumber <= secondNumber; CurrentNumber++)
+                for (int dot = 1; dot <= outlinedDots; dot++)
                 {
                     Frame frame = new Frame()
                     {
@@ -121,9 +121,9 @@ namespace RiskAssessmentApp.Views
                 // keeps the previous text.
                 view.lblPageOutOfTotal.Text = totalText;
             }
-            catch (Exception exz)
+            catch (Exception ex)
             {
-                Console.WriteLine("Error - " + exz.Message);
+                Console.WriteLine("Error - " + ex.Message);
             }
         }
     }
