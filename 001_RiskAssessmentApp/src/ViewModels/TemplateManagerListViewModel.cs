@@ -149,8 +149,8 @@ namespace RiskAssessmentApp.ViewModels
                     SelectedTemplateData = param;
                     var storedTemplate = (await App.Database.GetTemplates()).FirstOrDefault(x => x.TemplateReference == param.TemplateReference);
                     bool isDownloaded = storedTemplate != null;
-                    bool isUpdated = isDownloaded && storedTemplate.LastUpdated >= param.LastUpdated;
-                    await PopupNavigation.Instance.PushAsync(new TemplateManagerActionPopup(this, isDownloaded, isUpdated), true);
+                    bool isUpToDate = isDownloaded && storedTemplate.LastUpdated >= param.LastUpdated;
+                    await PopupNavigation.Instance.PushAsync(new TemplateManagerActionPopup(this, isDownloaded, isUpToDate), true);
                 });
             }
             catch (Exception ex)

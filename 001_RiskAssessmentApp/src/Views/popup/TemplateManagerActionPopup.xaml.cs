@@ -8,20 +8,20 @@ namespace RiskAssessmentApp.Views.popup
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TemplateManagerActionPopup : PopupPage
     {
-        public TemplateManagerActionPopup(TemplateManagerListViewModel templateManagerListViewModel,bool IsDownloaded,bool IsUpdated)
+        public TemplateManagerActionPopup(TemplateManagerListViewModel templateManagerListViewModel,bool isDownloaded,bool isUpToDate)
         {
             InitializeComponent();
             BindingContext = templateManagerListViewModel;
 
-            if (IsDownloaded)
+            if (isDownloaded)
             {
-                if (IsUpdated)
+                if (isUpToDate)
                 {
-                    Updated.IsVisible = true;
+                    upToDate.IsVisible = true;
                 }
                 else
                 {
-                    downloaded.IsVisible = true;
+                    outdated.IsVisible = true;
                 }
             }
             else
