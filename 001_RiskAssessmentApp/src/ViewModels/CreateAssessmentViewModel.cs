@@ -61,8 +61,8 @@ namespace RiskAssessmentApp.ViewModels
             {
                 if (Xamarin.Forms.Application.Current.Properties.ContainsKey("AccountID"))
                 {
-                    var AccountID = Xamarin.Forms.Application.Current.Properties["AccountID"].ToString();
-                    var userModelData = users.Where(x => x.AccountId == AccountID).FirstOrDefault();
+                    var accountId = Xamarin.Forms.Application.Current.Properties["AccountID"].ToString();
+                    var userModelData = users.Where(x => x.AccountId == accountId).FirstOrDefault();
                     if(userModelData != null) 
                     {
                         Assessor = userModelData.FirstName + " " + userModelData.LastName;
@@ -83,7 +83,7 @@ namespace RiskAssessmentApp.ViewModels
                     var data = result.FirstOrDefault();
                     Assessor = data.AssessorName;
                     InternalReference = data.InternalReference;
-                    AssessmentDate = data.AssessmentDate.ToString("dd/MM/yyyy");
+                    AssessmentDate = data.AssessmentDate.ToString(Constants.dateFormat);
                     Date = data.AssessmentDate;
 
                     AssessmentLocation = data.AssessmentLocation;
@@ -101,7 +101,7 @@ namespace RiskAssessmentApp.ViewModels
         private void DatePicker_Unfocused(object sender, FocusEventArgs e)
         {
             DateTime dt = new DateTime(datePicker.Date.Year, datePicker.Date.Month, datePicker.Date.Day, DateTime.Now.Hour, DateTime.Now.Minute, DateTime.Now.Second);
-            AssessmentDate = dt.Date.ToString("dd/MM/yyyy");
+            AssessmentDate = dt.Date.ToString(Constants.dateFormat);
             Date = dt;
         }
         private RiskAssessmentModel RiskAssessmentModelData { get; set; }
