@@ -49,9 +49,9 @@ namespace RiskAssessmentApp.ViewModels
 
         #region Methods
 
-        public static bool IsInteger(string theValue)
+        public static bool IsInteger(string value)
         {
-            Match m = Constants._isNumber.Match(theValue); return m.Success;
+            return Constants._isNumber.Match(value).Success;
         }
 
         private async Task GetLocalData()
@@ -59,33 +59,33 @@ namespace RiskAssessmentApp.ViewModels
             try
             {
                 UserDialogs.Instance.ShowLoading();
-                var allAssesmentList = await App.Database.GetRiskAssessment();
-                if (allAssesmentList != null)
+                var allAssessments = await App.Database.GetRiskAssessment();
+                if (allAssessments != null)
                 {
-                    var selectedAssessment = allAssesmentList.Where(x => x.Id == RiskAssessmentModelData.Id);
+                    var selectedAssessment = allAssessments.Where(x => x.Id == RiskAssessmentModelData.Id);
                     if (selectedAssessment != null)
                     {
                         RiskAssessmentModel riskAssessmentModel = selectedAssessment.FirstOrDefault();
                         if (riskAssessmentModel != null && riskAssessmentModel.PersonAffected != null)
                         {
-                            var forder = JsonConvert.DeserializeObject<List<PersonsAffectedModel>>(riskAssessmentModel.PersonAffected);
+                            var persons = JsonConvert.DeserializeObject<List<PersonsAffectedModel>>(riskAssessmentModel.PersonAffected);
                             var settings = await App.Database.GetAppSettingsAsync();
-                            foreach (PersonsAffectedModel itemForDeserialization in forder)
+                            foreach (PersonsAffectedModel person in persons)
                             {
                                 if (settings.PersonsAffectedAsCheckbox.ToLower() == "y")
                                 {
-                                    itemForDeserialization.IsSwitch = true;
-                                    itemForDeserialization.IsNumeric = false;
+                                    person.IsSwitch = true;
+                                    person.IsNumeric = false;
                                 }
                                 else if (settings.PersonsAffectedAsCheckbox.ToLower() == "n")
                                 {
-                                    itemForDeserialization.IsSwitch = false;
-                                    itemForDeserialization.IsNumeric = true;
+                                    person.IsSwitch = false;
+                                    person.IsNumeric = true;
                                 }
 
                             }
                             UserDialogs.Instance.HideLoading();
-                            TempData = new ObservableCollection<PersonsAffectedModel>(forder.OrderBy(x => x.optionTitle));
+                            TempData = new ObservableCollection<PersonsAffectedModel>(persons.OrderBy(x => x.optionTitle));
                         }
                         else
                         {
@@ -128,21 +128,21 @@ namespace RiskAssessmentApp.ViewModels
                 if (settings != null)
                 {
                     m_View.FindByName<Label>("noDataMessage").IsVisible = false;
-                    var forder = JsonConvert.DeserializeObject<ObservableCollection<PersonsAffectedModel>>(settings.PersonsAffected) ?? new ObservableCollection<PersonsAffectedModel>();
-                    foreach (PersonsAffectedModel itemForDeserialization in forder)
+                    var persons = JsonConvert.DeserializeObject<ObservableCollection<PersonsAffectedModel>>(settings.PersonsAffected) ?? new ObservableCollection<PersonsAffectedModel>();
+                    foreach (PersonsAffectedModel person in persons)
                     {
                         if (settings.PersonsAffectedAsCheckbox.ToLower() == "y")
                         {
-                            itemForDeserialization.IsNumeric = false;
-                            itemForDeserialization.IsSwitch = true;
+                            person.IsNumeric = false;
+                            person.IsSwitch = true;
                         }
                         else if (settings.PersonsAffectedAsCheckbox.ToLower() == "n")
                         {
-                            itemForDeserialization.IsNumeric = true;
-                            itemForDeserialization.IsSwitch = false;
+                            person.IsNumeric = true;
+                            person.IsSwitch = false;
                         }
                     }
-                    TempData = new ObservableCollection<PersonsAffectedModel>(forder.OrderBy(x => x.optionTitle));
+                    TempData = new ObservableCollection<PersonsAffectedModel>(persons.OrderBy(x => x.optionTitle));
                     return;
                 }
                 else
@@ -298,7 +298,7 @@ namespace RiskAssessmentApp.ViewModels
                         UserDialogs.Instance.Alert("Please provide at least one person type", "Required", "OK");
                         return;
                     }
-                    RiskAssessmentModelData.PersonAffected = JsonConvert.SerializeObject(ActualData).ToString();
+                    RiskAssessmentModelData.PersonAffected = JsonConvert.SerializeObject(ActualData);
                     if (RiskAssessmentModelData.IsEditMode)
                     {
                         await App.Database.UpdateRiskAssessment(RiskAssessmentModelData);
