@@ -41,7 +41,7 @@ namespace RiskAssessmentApp.Views
 		}
 	   
 		/// <summary>
-		/// What the on appearing.
+		/// Shows the status bar in the white theme whenever the page appears.
 		/// </summary>
 		protected override void OnAppearing()
 		{
@@ -50,7 +50,7 @@ namespace RiskAssessmentApp.Views
 		}
 
 		/// <summary>
-		/// What the set safe area on content container is.
+		/// On iOS, sets the content margin to the safe area insets plus 20 at the top.
 		/// </summary>
 		private void SetSafeAreaOnContentContainer()
 		{
@@ -72,10 +72,10 @@ namespace RiskAssessmentApp.Views
 		}
 
 		/// <summary>
-		/// Ons the size changed.
+		/// Sets the background image that fits the new size.
 		/// </summary>
-		/// <param name="sender">Sender.</param>
-		/// <param name="e">E.</param>
+		/// <param name="sender">The page.</param>
+		/// <param name="e">The event data.</param>
 		public void OnSizeChanged(object sender, EventArgs e)
 		{
 			try
