@@ -66,9 +66,9 @@ namespace RiskAssessmentApp.Views
                     }
                 }
 
-                using (var data = SKImage.FromEncodedData(backupstream))
+                using (var image = SKImage.FromEncodedData(backupstream))
                 {
-                    data.Encode()?.Dispose();
+                    image.Encode()?.Dispose();
                     DateTime nameDate = DateTime.Now;
 
                 }
