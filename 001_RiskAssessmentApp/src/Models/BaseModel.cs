@@ -53,7 +53,7 @@ namespace RiskAssessmentApp.Models
 
         [Newtonsoft.Json.JsonIgnore]
         [Preserve]
-        public System.Exception ErrorEcxeption { get; set; }
+        public System.Exception ErrorException { get; set; }
 
         [Newtonsoft.Json.JsonIgnore]
         [Preserve]

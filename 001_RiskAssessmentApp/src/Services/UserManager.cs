@@ -10,7 +10,7 @@ namespace RiskAssessmentApp.Services
     /// <summary>
     /// Web-service client. Each method builds a new RestApiUtils and sends one request. It returns
     /// the raw response header together with a typed result whose IsSuccess, ErrorMessage and
-    /// ErrorEcxeption describe the outcome.
+    /// ErrorException describe the outcome.
     /// </summary>
     public class UserManager
     {
@@ -53,7 +53,7 @@ namespace RiskAssessmentApp.Services
             };
 
             // Awaited outside the try, so an exception thrown by MakeServiceCall reaches the
-            // caller instead of being stored in ErrorEcxeption.
+            // caller instead of being stored in ErrorException.
             serviceResponse = await rest.MakeServiceCall(serviceRequest, cancellationToken);
 
             try
@@ -67,7 +67,7 @@ namespace RiskAssessmentApp.Services
                         ?? throw new Newtonsoft.Json.JsonSerializationException("The service sent an empty response.");
 
                     _returnValue.IsSuccess = true;
-                    _returnValue.ErrorEcxeption = null;
+                    _returnValue.ErrorException = null;
 
                 }
                 else if (serviceResponse.StatusCode == System.Net.HttpStatusCode.BadRequest)
@@ -78,22 +78,22 @@ namespace RiskAssessmentApp.Services
 
                     _returnValue.ErrorMessage = common.Message;
                     _returnValue.IsSuccess = false;
-                    _returnValue.ErrorEcxeption = null;
+                    _returnValue.ErrorException = null;
                 }
                 else
                 {
                     // Every other status gets this fixed text. The body is not read.
                     _returnValue.IsSuccess = false;
                     _returnValue.ErrorMessage = "Username/Password is invalid.";
-                    _returnValue.ErrorEcxeption = null;
+                    _returnValue.ErrorException = null;
                 }
             }
             catch (Exception ex)
             {
                 // ErrorMessage is not set here, so after a parse failure it is whatever the branch
-                // left, often null. Check ErrorEcxeption too.
+                // left, often null. Check ErrorException too.
                 _returnValue.IsSuccess = false;
-                _returnValue.ErrorEcxeption = ex;
+                _returnValue.ErrorException = ex;
             }
 
             // The header is returned on every path so callers can inspect StatusCode alongside the
@@ -133,7 +133,7 @@ namespace RiskAssessmentApp.Services
                         ?? throw new Newtonsoft.Json.JsonSerializationException("The service sent an empty response.");
 
                     _returnValue.IsSuccess = true;
-                    _returnValue.ErrorEcxeption = null;
+                    _returnValue.ErrorException = null;
 
                 }
                 else if (serviceResponse.StatusCode == System.Net.HttpStatusCode.BadRequest)
@@ -142,19 +142,19 @@ namespace RiskAssessmentApp.Services
 
                     _returnValue.ErrorMessage = common.Message;
                     _returnValue.IsSuccess = false;
-                    _returnValue.ErrorEcxeption = null;
+                    _returnValue.ErrorException = null;
                 }
                 else
                 {
                     _returnValue.IsSuccess = false;
                     _returnValue.ErrorMessage = "Username / Password is not valid.";
-                    _returnValue.ErrorEcxeption = null;
+                    _returnValue.ErrorException = null;
                 }
             }
             catch (Exception ex)
             {
                 _returnValue.IsSuccess = false;
-                _returnValue.ErrorEcxeption = ex;
+                _returnValue.ErrorException = ex;
             }
 
             return (serviceResponse, _returnValue);
@@ -189,7 +189,7 @@ namespace RiskAssessmentApp.Services
                         ?? throw new Newtonsoft.Json.JsonSerializationException("The service sent an empty response.");
 
                     _returnValue.IsSuccess = true;
-                    _returnValue.ErrorEcxeption = null;
+                    _returnValue.ErrorException = null;
                 }
                 else if (serviceResponse.StatusCode == System.Net.HttpStatusCode.BadRequest)
                 {
@@ -197,19 +197,19 @@ namespace RiskAssessmentApp.Services
 
                     _returnValue.ErrorMessage = common.Message;
                     _returnValue.IsSuccess = false;
-                    _returnValue.ErrorEcxeption = null;
+                    _returnValue.ErrorException = null;
                 }
                 else
                 {
                     _returnValue.IsSuccess = false;
                     _returnValue.ErrorMessage = "Something went wrong.";
-                    _returnValue.ErrorEcxeption = null;
+                    _returnValue.ErrorException = null;
                 }
             }
             catch (Exception ex)
             {
                 _returnValue.IsSuccess = false;
-                _returnValue.ErrorEcxeption = ex;
+                _returnValue.ErrorException = ex;
             }
 
             return (serviceResponse, _returnValue);
@@ -246,7 +246,7 @@ namespace RiskAssessmentApp.Services
                         ?? throw new Newtonsoft.Json.JsonSerializationException("The service sent an empty response.");
 
                     _returnValue.IsSuccess = true;
-                    _returnValue.ErrorEcxeption = null;
+                    _returnValue.ErrorException = null;
                 }
                 else if (serviceResponse.StatusCode == System.Net.HttpStatusCode.BadRequest)
                 {
@@ -254,19 +254,19 @@ namespace RiskAssessmentApp.Services
 
                     _returnValue.ErrorMessage = common.Message;
                     _returnValue.IsSuccess = false;
-                    _returnValue.ErrorEcxeption = null;
+                    _returnValue.ErrorException = null;
                 }
                 else
                 {
                     _returnValue.IsSuccess = false;
                     _returnValue.ErrorMessage = "Invalid Information";
-                    _returnValue.ErrorEcxeption = null;
+                    _returnValue.ErrorException = null;
                 }
             }
             catch (Exception ex)
             {
                 _returnValue.IsSuccess = false;
-                _returnValue.ErrorEcxeption = ex;
+                _returnValue.ErrorException = ex;
             }
 
             return (serviceResponse, _returnValue);
@@ -353,7 +353,7 @@ namespace RiskAssessmentApp.Services
                         ?? throw new Newtonsoft.Json.JsonSerializationException("The service sent an empty response.");
 
                     _returnValue.IsSuccess = true;
-                    _returnValue.ErrorEcxeption = null;
+                    _returnValue.ErrorException = null;
                 }
                 else if (serviceResponse.StatusCode == System.Net.HttpStatusCode.BadRequest)
                 {
@@ -361,9 +361,9 @@ namespace RiskAssessmentApp.Services
 
                     _returnValue.ErrorMessage = common.Message;
                     _returnValue.IsSuccess = false;
-                    // ErrorEcxeption is JsonIgnore, so the parsed CommonResponseModel never has it
+                    // ErrorException is JsonIgnore, so the parsed CommonResponseModel never has it
                     // set and this copies null.
-                    _returnValue.ErrorEcxeption = common.ErrorEcxeption;
+                    _returnValue.ErrorException = common.ErrorException;
                 }
                 else
                 {
@@ -379,13 +379,13 @@ namespace RiskAssessmentApp.Services
                     {
                         _returnValue.ErrorMessage = "Server Issue - Please provide complete/valid data.";
                     }
-                    _returnValue.ErrorEcxeption = null;
+                    _returnValue.ErrorException = null;
                 }
             }
             catch (Exception ex)
             {
                 _returnValue.IsSuccess = false;
-                _returnValue.ErrorEcxeption = ex;
+                _returnValue.ErrorException = ex;
             }
 
             return (serviceResponse, _returnValue);
@@ -424,7 +424,7 @@ namespace RiskAssessmentApp.Services
                         ?? throw new Newtonsoft.Json.JsonSerializationException("The service sent an empty response.");
 
                     _returnValue.IsSuccess = true;
-                    _returnValue.ErrorEcxeption = null;
+                    _returnValue.ErrorException = null;
                 }
                 else if (serviceResponse.StatusCode == System.Net.HttpStatusCode.BadRequest)
                 {
@@ -432,7 +432,7 @@ namespace RiskAssessmentApp.Services
 
                     _returnValue.ErrorMessage = common.Message;
                     _returnValue.IsSuccess = false;
-                    _returnValue.ErrorEcxeption = common.ErrorEcxeption;
+                    _returnValue.ErrorException = common.ErrorException;
                 }
                 else
                 {
@@ -446,13 +446,13 @@ namespace RiskAssessmentApp.Services
                     {
                         _returnValue.ErrorMessage = "Server Issue - Please provide complete/valid data.";
                     }
-                    _returnValue.ErrorEcxeption = null;
+                    _returnValue.ErrorException = null;
                 }
             }
             catch (Exception ex)
             {
                 _returnValue.IsSuccess = false;
-                _returnValue.ErrorEcxeption = ex;
+                _returnValue.ErrorException = ex;
             }
 
             return (serviceResponse, _returnValue);
@@ -485,25 +485,25 @@ namespace RiskAssessmentApp.Services
                 if (serviceResponse.StatusCode == System.Net.HttpStatusCode.OK)
                 {
                     _returnValue.IsSuccess = true;
-                    _returnValue.ErrorEcxeption = null;
+                    _returnValue.ErrorException = null;
                 }
                 else if (serviceResponse.StatusCode == System.Net.HttpStatusCode.BadRequest)
                 {
                     // A 400 leaves ErrorMessage null, unlike the fallback branch.
                     _returnValue.IsSuccess = false;
-                    _returnValue.ErrorEcxeption = null;
+                    _returnValue.ErrorException = null;
                 }
                 else
                 {
                     _returnValue.IsSuccess = false;
                     _returnValue.ErrorMessage = "Something went wrong.";
-                    _returnValue.ErrorEcxeption = null;
+                    _returnValue.ErrorException = null;
                 }
             }
             catch (Exception ex)
             {
                 _returnValue.IsSuccess = false;
-                _returnValue.ErrorEcxeption = ex;
+                _returnValue.ErrorException = ex;
             }
 
             return (serviceResponse, _returnValue);

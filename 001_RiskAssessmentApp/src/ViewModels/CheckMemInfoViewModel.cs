@@ -129,7 +129,7 @@ namespace RiskAssessmentApp.ViewModels
                             }
                             else
                             {
-                                await m_View.DisplayAlert("Security Info Alert.", checkMemInfoResult.ResponseData.ErrorMessage ?? checkMemInfoResult.ResponseData.ErrorEcxeption?.Message, "Ok");
+                                await m_View.DisplayAlert("Security Info Alert.", checkMemInfoResult.ResponseData.ErrorMessage ?? checkMemInfoResult.ResponseData.ErrorException?.Message, "Ok");
                             }
                         }                    
                     }

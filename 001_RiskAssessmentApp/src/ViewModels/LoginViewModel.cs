@@ -222,7 +222,7 @@ namespace RiskAssessmentApp.ViewModels
                         }
                         else
                         {
-                            await m_View.DisplayAlert("Login Alert", checkUserResponse.ErrorMessage ?? checkUserResponse.ErrorEcxeption?.Message, "Ok");
+                            await m_View.DisplayAlert("Login Alert", checkUserResponse.ErrorMessage ?? checkUserResponse.ErrorException?.Message, "Ok");
                             return;
                         }
                     }
@@ -279,14 +279,14 @@ namespace RiskAssessmentApp.ViewModels
                         await m_View.Navigation.PushAsync(new CheckMemInfoPage());
                     }
                     else
-                    if (!loginResponse.IsSuccess && loginResponse.ErrorEcxeption == null)
+                    if (!loginResponse.IsSuccess && loginResponse.ErrorException == null)
                     {
                         await m_View.DisplayAlert("Login Alert", loginResponse.ErrorMessage,
                             "Ok");
                     }
-                    else if (loginResponse.ErrorEcxeption != null)
+                    else if (loginResponse.ErrorException != null)
                     {
-                        await m_View.DisplayAlert("Login Alert", loginResponse.ErrorEcxeption.Message,
+                        await m_View.DisplayAlert("Login Alert", loginResponse.ErrorException.Message,
                             "Ok");
                     }
                     else
@@ -473,7 +473,7 @@ namespace RiskAssessmentApp.ViewModels
                             }
                             else
                             {
-                                await m_View.DisplayAlert("Mem Info Alert", checkMemInfoResponse.ErrorMessage ?? checkMemInfoResponse.ErrorEcxeption?.Message, "Ok");
+                                await m_View.DisplayAlert("Mem Info Alert", checkMemInfoResponse.ErrorMessage ?? checkMemInfoResponse.ErrorException?.Message, "Ok");
                             }
                         }
                     }

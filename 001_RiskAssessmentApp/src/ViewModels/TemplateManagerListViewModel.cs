@@ -56,14 +56,14 @@ namespace RiskAssessmentApp.ViewModels
             {
                 selectedTemplateData = value;
                 OnPropertyChanged(nameof(SelectedTemplateData));
-                OnPropertyChanged(nameof(SelectedIncidentType));
+                OnPropertyChanged(nameof(SelectedTemplateTitle));
             }
         }
 
         /// <summary>
         /// The popup header shows the title of the chosen template.
         /// </summary>
-        public string SelectedIncidentType
+        public string SelectedTemplateTitle
         {
             get
             {
@@ -197,7 +197,7 @@ namespace RiskAssessmentApp.ViewModels
                         if (response == null || !response.IsSuccess)
                         {
                             UserDialogs.Instance.HideLoading();
-                            UserDialogs.Instance.Alert(response?.ErrorMessage ?? response?.ErrorEcxeption?.Message, "Template Alert", "Ok");
+                            UserDialogs.Instance.Alert(response?.ErrorMessage ?? response?.ErrorException?.Message, "Template Alert", "Ok");
                             return;
                         }
                         TemplateManagerModel template = new TemplateManagerModel
