@@ -40,7 +40,7 @@ namespace RiskAssessmentApp
         public static string DatePickerIcon = "datePicker.PNG";
         public static string BackgroundLandscapeImage = "BackgroundLandscape.png";
 
-        public static readonly Regex _isNumber = new Regex(@"^\d+$");
+        public static readonly Regex NumberPattern = new Regex(@"^\d+$");
         public static string CreateAccountURL = "https://www.google.com/";
         public static string EmailIdCheck = "\\A(?:[a-z0-9!#$%&'*+/=?^_`{|}~-]+(?:\\.[a-z0-9!#$%&'*+/=?^_`{|}~-]+)*@(?:[a-z0-9](?:[a-z0-9-]*[a-z0-9])?\\.)+[a-z0-9](?:[a-z0-9-]*[a-z0-9])?)\\Z";
         public static string dateFormat = "dd/MM/yyyy";

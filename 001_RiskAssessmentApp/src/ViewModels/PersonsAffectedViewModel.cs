@@ -51,7 +51,7 @@ namespace RiskAssessmentApp.ViewModels
 
         public static bool IsInteger(string value)
         {
-            return Constants._isNumber.Match(value).Success;
+            return Constants.NumberPattern.Match(value).Success;
         }
 
         private async Task GetLocalData()
