@@ -45,7 +45,7 @@ namespace RiskAssessmentApp.Views
         {
             try
             {
-                if (Device.RuntimePlatform == "iOS")
+                if (Device.RuntimePlatform == Device.iOS)
                 {
 
                     Thickness safeArea = this.On<Xamarin.Forms.PlatformConfiguration.iOS>().SafeAreaInsets();

@@ -63,7 +63,7 @@ namespace RiskAssessmentApp.Views
         {
             try
             {
-                if (Device.RuntimePlatform == "iOS")
+                if (Device.RuntimePlatform == Device.iOS)
                 {
                     //Check for safe areas (To avoid area covered in iPhone X, Xr, Xs)
                     var safeAreaInsets = this.On<Xamarin.Forms.PlatformConfiguration.iOS>().SafeAreaInsets();
