@@ -126,7 +126,7 @@ namespace RiskAssessmentApp.Tests
             foreach (var (link, text) in new[] { ("privateReadMore", "restricted to selected users"), ("oneOffReadMore", "on-off activity"), ("signedOffReadMore", "sign this assessment off") })
             {
                 screen.Tap(link);
-                Assert.Equal("ReivewReadMorePopupPage", screen.PageName);
+                Assert.Equal("ReviewReadMorePopupPage", screen.PageName);
                 Assert.Contains(text, screen.Text());
                 Assert.Single(screen.Text().Split('\n'), l => l == "[OK]");
                 screen.Tap("OK");

@@ -488,7 +488,7 @@ namespace RiskAssessmentApp.ViewModels
             {
                 await SingleRun(async () =>
                 {
-                    await PopupNavigation.Instance.PushAsync(new RiskAssessmentApp.Views.popup.ReivewReadMorePopupPage(param));
+                    await PopupNavigation.Instance.PushAsync(new RiskAssessmentApp.Views.popup.ReviewReadMorePopupPage(param));
 
                 });
             }

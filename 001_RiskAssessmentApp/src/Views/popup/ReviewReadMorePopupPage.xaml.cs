@@ -9,10 +9,10 @@ using Rg.Plugins.Popup.Enums;
 namespace RiskAssessmentApp.Views.popup
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class ReivewReadMorePopupPage : PopupPage
+    public partial class ReviewReadMorePopupPage : PopupPage
     {
         // param can be "private", "one-off", or "signed-off" to set correct body content
-        public ReivewReadMorePopupPage(string param)
+        public ReviewReadMorePopupPage(string param)
         {
             InitializeComponent();
 
