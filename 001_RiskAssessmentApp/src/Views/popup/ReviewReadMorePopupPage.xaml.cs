@@ -11,24 +11,24 @@ namespace RiskAssessmentApp.Views.popup
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ReviewReadMorePopupPage : PopupPage
     {
-        // param can be "private", "one-off", or "signed-off" to set correct body content
-        public ReviewReadMorePopupPage(string param)
+        // topic can be "private", "one-off", or "signed-off" to set correct body content
+        public ReviewReadMorePopupPage(string topic)
         {
             InitializeComponent();
 
-            if (param == "private")
+            if (topic == "private")
             {
                 this.@private.IsVisible = true;
                 this.oneOff.IsVisible = false;
                 this.signedOff.IsVisible = false;
             }
-            else if (param == "one-off")
+            else if (topic == "one-off")
             {
                 this.@private.IsVisible = false;
                 this.oneOff.IsVisible = true;
                 this.signedOff.IsVisible = false;
             }
-            else if (param == "signed-off")
+            else if (topic == "signed-off")
             {
                 this.@private.IsVisible = false;
                 this.oneOff.IsVisible = false;
@@ -36,7 +36,7 @@ namespace RiskAssessmentApp.Views.popup
             }
         }
 
-        async void TapGestureRecognizer_Tapped(System.Object sender, System.EventArgs e)
+        async void OkButton_Clicked(System.Object sender, System.EventArgs e)
         {
             await PopupNavigation.Instance.PopAllAsync();
         }
