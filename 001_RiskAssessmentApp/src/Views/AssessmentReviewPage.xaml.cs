@@ -14,7 +14,7 @@ namespace RiskAssessmentApp.Views {
     public AssessmentReviewPage(RiskAssessmentApp.Models.RiskAssessmentModel riskAssessmentModel) {
       try {
         InitializeComponent ();
-        privateAssessmentList.HeaderTemplate = new DataTemplate(LoadDataTemplate);
+        privateAssessmentList.HeaderTemplate = new DataTemplate(CreateSharedUserHeader);
         privateAssessmentList.ItemTemplate = CreateSharedUserTemplate();
         assessmentReviewViewModel = new RiskAssessmentApp.ViewModels.AssessmentReviewViewModel(this,riskAssessmentModel);
         if (!safeAreaSetInitially) {
@@ -40,9 +40,9 @@ namespace RiskAssessmentApp.Views {
     private void SetSafeAreaOnContentContainer() {
       try {
         if (Device.RuntimePlatform == "iOS") {
-          Thickness tempThickness = Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.SafeAreaInsets(On<Xamarin.Forms.PlatformConfiguration.iOS>());
-          tempThickness.Top +=20;
-          Content.Margin = tempThickness;
+          Thickness safeAreaInsets = Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.SafeAreaInsets(On<Xamarin.Forms.PlatformConfiguration.iOS>());
+          safeAreaInsets.Top +=20;
+          Content.Margin = safeAreaInsets;
         }
       } catch (Exception e) { Console.WriteLine("Error -" + e.Message); }
     }
@@ -51,24 +51,21 @@ namespace RiskAssessmentApp.Views {
         bgImage.Source = ManageBackground.GetBackgroundImage(Height,Width);
       } catch(Exception ex) { Console.WriteLine("Error - "+ex.Message); }
     }
-        private object LoadDataTemplate() {
+        private object CreateSharedUserHeader() {
 			object themeBlackColor;
 			if (!Resources.TryGetValue("ThemeBlackColor", out themeBlackColor))
 				themeBlackColor = Application.Current.Resources["ThemeBlackColor"];
 
-			var assessmentDataGrid = new Grid
+			var headerGrid = new Grid
 			{
 				HorizontalOptions = LayoutOptions.FillAndExpand
 			};
 
-			var col0 = new ColumnDefinition { Width = new GridLength(4.5, GridUnitType.Star) };
-			assessmentDataGrid.ColumnDefinitions.Add(col0);
-			var col1 = new ColumnDefinition { Width = new GridLength(4.5, GridUnitType.Star) };
-			assessmentDataGrid.ColumnDefinitions.Add(col1);
-			var col2 = new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) };
-			assessmentDataGrid.ColumnDefinitions.Add(col2);
+			headerGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(4.5, GridUnitType.Star) });
+			headerGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(4.5, GridUnitType.Star) });
+			headerGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
 
-			var Ass_Cre_UserName = new Label
+			var userLabel = new Label
 			{
 				FontAttributes = FontAttributes.Bold,
 				FontSize = 16,
@@ -76,10 +73,10 @@ namespace RiskAssessmentApp.Views {
 				Text = "User",
 				TextColor = (Color)themeBlackColor
 			};
-			Grid.SetColumn(Ass_Cre_UserName, 0);
-			assessmentDataGrid.Children.Add(Ass_Cre_UserName);
+			Grid.SetColumn(userLabel, 0);
+			headerGrid.Children.Add(userLabel);
 
-			var Ass_Cre_Permission = new Label
+			var permissionLabel = new Label
 			{
 				FontAttributes = FontAttributes.Bold,
 				FontSize = 16,
@@ -87,10 +84,10 @@ namespace RiskAssessmentApp.Views {
 				Text = "Permission",
 				TextColor = (Color)themeBlackColor
 			};
-			Grid.SetColumn(Ass_Cre_Permission, 1);
-			assessmentDataGrid.Children.Add(Ass_Cre_Permission);
+			Grid.SetColumn(permissionLabel, 1);
+			headerGrid.Children.Add(permissionLabel);
 
-			return assessmentDataGrid;
+			return headerGrid;
 		}
 
         /// <summary>
