@@ -13,7 +13,7 @@ namespace RiskAssessmentApp.Views
         public AssessmentSummary(RiskAssessmentModel selectedData)
         {
             InitializeComponent();
-            personsAffectedList.ItemTemplate = LoadDataTemplate();
+            personsAffectedList.ItemTemplate = CreatePersonsAffectedTemplate();
             hazardList.ItemTemplate = new DataTemplate(new ActivityCellTemplate { parentValues = new object[0], root = this }.LoadDataTemplate);
             privateAssessmentList.HeaderTemplate = CreateUserPermissionHeaderTemplate();
             privateAssessmentList.ItemTemplate = new DataTemplate(CreateUserCell);
@@ -25,7 +25,7 @@ namespace RiskAssessmentApp.Views
             Xamarin.Forms.NavigationPage.SetHasNavigationBar(this, false);
         }
 
-        private static DataTemplate LoadDataTemplate()
+        private static DataTemplate CreatePersonsAffectedTemplate()
         {
             return new DataTemplate(() =>
             {
@@ -39,11 +39,11 @@ namespace RiskAssessmentApp.Views
                 grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(100, GridUnitType.Absolute) });
 
 
-                Label lbOption = new Label { Style = (Style)Application.Current.Resources["LabelStyle"] };
-                lbOption.SetBinding(Label.TextProperty, "optionTitle");
-                lbOption.TextColor = Color.Black;
-                lbOption.VerticalTextAlignment = TextAlignment.Center;
-                grid.Children.Add(lbOption);
+                Label optionLabel = new Label { Style = (Style)Application.Current.Resources["LabelStyle"] };
+                optionLabel.SetBinding(Label.TextProperty, "optionTitle");
+                optionLabel.TextColor = Color.Black;
+                optionLabel.VerticalTextAlignment = TextAlignment.Center;
+                grid.Children.Add(optionLabel);
 
 
                 StackLayout stackLayout = new StackLayout
@@ -70,7 +70,7 @@ namespace RiskAssessmentApp.Views
                 grid.Children.Add(stackLayout);
 
                 
-                Switch objSwitch = new Switch
+                Switch optionSwitch = new Switch
                 {
                     HorizontalOptions = LayoutOptions.EndAndExpand,
                     VerticalOptions = LayoutOptions.CenterAndExpand,
@@ -79,12 +79,12 @@ namespace RiskAssessmentApp.Views
                     IsEnabled = false,
                     Visual = VisualMarker.Material
                 };
-                Grid.SetColumn(objSwitch, 1);
-                objSwitch.SetBinding(Switch.IsToggledProperty, new Binding("IsChecked"));
-                objSwitch.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsSwitch"));
-                grid.Children.Add(objSwitch);
+                Grid.SetColumn(optionSwitch, 1);
+                optionSwitch.SetBinding(Switch.IsToggledProperty, new Binding("IsChecked"));
+                optionSwitch.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsSwitch"));
+                grid.Children.Add(optionSwitch);
 
-                Frame objframe = new Frame
+                Frame rowFrame = new Frame
                 {
                     Content = grid,
                     Margin = new Thickness(0, 5),
@@ -99,7 +99,7 @@ namespace RiskAssessmentApp.Views
 
                 return new ViewCell
                 {
-                    View = objframe
+                    View = rowFrame
                 };
             });
         }
@@ -204,7 +204,7 @@ namespace RiskAssessmentApp.Views
                 internal object[] parentValues;
                 internal AssessmentSummary root;
 
-                internal object LoadDataTemplate() => root.LoadAssessmentTemplate();
+                internal object LoadDataTemplate() => root.LoadHazardTemplate();
             }
         }
 
@@ -215,7 +215,7 @@ namespace RiskAssessmentApp.Views
             return Application.Current.Resources[key];
         }
 
-        View LoadAssessmentTemplate()
+        View LoadHazardTemplate()
         {
             var rootGrid = new Grid
             {
@@ -320,7 +320,7 @@ namespace RiskAssessmentApp.Views
                 RowHeight = 70,
                 SelectionMode = ListViewSelectionMode.None,
                 SeparatorVisibility = SeparatorVisibility.None,
-                ItemTemplate = CreateHazardItemTemplate()
+                ItemTemplate = CreateHazardActionTemplate()
             };
             hazardActionList.SetBinding(ItemsView<Cell>.ItemsSourceProperty, "HazardActionList");
             Grid.SetRow(hazardActionList, 1);
@@ -336,7 +336,7 @@ namespace RiskAssessmentApp.Views
             return rootGrid;
         }
 
-        private DataTemplate CreateHazardItemTemplate()
+        private DataTemplate CreateHazardActionTemplate()
         {
             return new DataTemplate(() =>
             {
