@@ -279,9 +279,9 @@ namespace RiskAssessmentApp.ViewModels
             List<UserModel> userModels = await App.Database.GetUsersAsync();
             if (userModels != null && Application.Current.Properties.ContainsKey("AccountID"))
             {
-                string AccountID = Application.Current.Properties["AccountID"].ToString();
+                string accountId = Application.Current.Properties["AccountID"].ToString();
 
-                var loggedInUser = userModels.Where(x => x.AccountId == AccountID).FirstOrDefault();
+                var loggedInUser = userModels.Where(x => x.AccountId == accountId).FirstOrDefault();
 
                 if (loggedInUser != null)
                 {
@@ -302,11 +302,10 @@ namespace RiskAssessmentApp.ViewModels
         {
             try
             {
-                List<RiskAssessmentModel> riskAssessmentModel = await App.Database.GetRiskAssessment();
-                if (riskAssessmentModel != null)
+                List<RiskAssessmentModel> riskAssessments = await App.Database.GetRiskAssessment();
+                if (riskAssessments != null)
                 {
-                    var riskAssessmentData = riskAssessmentModel.Where(x => x.Id == RiskAssessmentModelData.Id);
-                    var riskAssessment = riskAssessmentData.FirstOrDefault();
+                    var riskAssessment = riskAssessments.Where(x => x.Id == RiskAssessmentModelData.Id).FirstOrDefault();
                     if (riskAssessment != null)
                     {
                         IsPrivateassessmentChecked = riskAssessment.IsPrivateassessmentChecked;
@@ -343,9 +342,7 @@ namespace RiskAssessmentApp.ViewModels
                         if (!string.IsNullOrEmpty(riskAssessment.PrivateAssessmentData))
                         {
                             // When no list was stored, the empty list from the constructor stays.
-                            List<PrivateAssessmentModel> privateAssessmentList = JsonConvert.DeserializeObject<List<PrivateAssessmentModel>>(riskAssessment.PrivateAssessmentData);
-
-                            privateAssessmentData = new ObservableCollection<PrivateAssessmentModel>(privateAssessmentList);
+                            privateAssessmentData = new ObservableCollection<PrivateAssessmentModel>(JsonConvert.DeserializeObject<List<PrivateAssessmentModel>>(riskAssessment.PrivateAssessmentData));
                         }
                     }
                     else
@@ -370,11 +367,11 @@ namespace RiskAssessmentApp.ViewModels
         /// <summary>
         /// Each of these getters builds a new Command on every read.
         /// </summary>
-        public ICommand ReadMorePopUpCommand => new Command<String>(async (param) => await ReadMorePopUpCommandAction(param));
+        public ICommand ReadMorePopUpCommand => new Command<String>(async (topic) => await ReadMorePopUpCommandAction(topic));
         public ICommand SavePrivateAssessmentCommand => new Command(async () => await SavePrivateAssessmentCommandAction());
-        public ICommand DeletePrivateAssessmentDataCommand => new Command<PrivateAssessmentModel>(async (param) => await DeletePrivateAssessmentDataCommandAction(param));
+        public ICommand DeletePrivateAssessmentDataCommand => new Command<PrivateAssessmentModel>(async (user) => await DeletePrivateAssessmentDataCommandAction(user));
 
-        public ICommand OpenDatePickerCommand => new Command<string>(async (param) => await OpenDatePickerCommandAction(param));
+        public ICommand OpenDatePickerCommand => new Command<string>(async (pickerName) => await OpenDatePickerCommandAction(pickerName));
 
         public ICommand BackClicked => new Command(async () => await BackClickedAction());
         public ICommand NextPageCommand => new Command(async () => await NextPageCommandAction());
@@ -390,7 +387,7 @@ namespace RiskAssessmentApp.ViewModels
         }
 
         /// <summary>
-        /// The reviewer name is required unless the on/off flag is set. The signer name is required
+        /// The reviewer name is required unless the one-off flag is set. The signer name is required
         /// only when sign-off is checked. A failed check shows an alert and returns without saving.
         /// Fields of unchecked sections are blanked before the save.
         /// </summary>
@@ -425,7 +422,7 @@ namespace RiskAssessmentApp.ViewModels
                     if (IsPrivateassessmentChecked)
                     {
                         // The whole user list is stored as one JSON string on the assessment.
-                        RiskAssessmentModelData.PrivateAssessmentData = JsonConvert.SerializeObject(privateAssessmentData).ToString();
+                        RiskAssessmentModelData.PrivateAssessmentData = JsonConvert.SerializeObject(privateAssessmentData);
                     }
                     else
                     {
@@ -482,13 +479,13 @@ namespace RiskAssessmentApp.ViewModels
             }
         }
 
-        private async Task ReadMorePopUpCommandAction(String param)
+        private async Task ReadMorePopUpCommandAction(String topic)
         {
             try
             {
                 await SingleRun(async () =>
                 {
-                    await PopupNavigation.Instance.PushAsync(new RiskAssessmentApp.Views.popup.ReviewReadMorePopupPage(param));
+                    await PopupNavigation.Instance.PushAsync(new RiskAssessmentApp.Views.popup.ReviewReadMorePopupPage(topic));
 
                 });
             }
@@ -503,13 +500,13 @@ namespace RiskAssessmentApp.ViewModels
         /// Only "ReviewedBy" and "SignedOff" do anything. Focusing opens the picker, and its
         /// Unfocused handler copies the chosen day.
         /// </summary>
-        public async Task OpenDatePickerCommandAction(string param)
+        public async Task OpenDatePickerCommandAction(string pickerName)
         {
-            if (param == "ReviewedBy")
+            if (pickerName == "ReviewedBy")
             {
                 reviewDatePicker.Focus();
             }
-            else if (param == "SignedOff")
+            else if (pickerName == "SignedOff")
             {
                 signedOffDatePicker.Focus();
             }
@@ -554,12 +551,12 @@ namespace RiskAssessmentApp.ViewModels
         }
 
         /// <summary>
-        /// The class has no Equals override, so Remove matches by reference and param must be the
+        /// The class has no Equals override, so Remove matches by reference and user must be the
         /// instance held in the list.
         /// </summary>
-        private async Task DeletePrivateAssessmentDataCommandAction(PrivateAssessmentModel param)
+        private async Task DeletePrivateAssessmentDataCommandAction(PrivateAssessmentModel user)
         {
-            privateAssessmentData.Remove(param);
+            privateAssessmentData.Remove(user);
         }
 
         #endregion
