@@ -30,17 +30,17 @@ namespace RiskAssessmentApp.ViewModels
             }
         }
 
-        public SubmitAssessmentViewModel(ContentPage view, string _newReferenceNumber)
+        public SubmitAssessmentViewModel(ContentPage view, string newReferenceNumber)
         {
             this.m_View = view;
-            if (!string.IsNullOrEmpty(_newReferenceNumber))
+            if (!string.IsNullOrEmpty(newReferenceNumber))
             {
-                AssessmentReference = _newReferenceNumber;
-                (m_View.FindByName<Label>("refNumberLabel")).IsVisible = true;
+                AssessmentReference = newReferenceNumber;
+                m_View.FindByName<Label>("refNumberLabel").IsVisible = true;
             }
             else
             {
-                (m_View.FindByName<Label>("refNumberLabel")).IsVisible = false;
+                m_View.FindByName<Label>("refNumberLabel").IsVisible = false;
             }
         }
 

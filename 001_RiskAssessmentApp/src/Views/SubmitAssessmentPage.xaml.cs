@@ -13,10 +13,10 @@ namespace RiskAssessmentApp.Views {
         SubmitAssessmentViewModel submitAssessmentViewModel;
         string refNumber;
 
-        public SubmitAssessmentPage(string NewReferenceNumber) {
+        public SubmitAssessmentPage(string newReferenceNumber) {
             InitializeComponent();
-            submitAssessmentViewModel = new SubmitAssessmentViewModel(this, NewReferenceNumber);
-            refNumber = NewReferenceNumber;
+            submitAssessmentViewModel = new SubmitAssessmentViewModel(this, newReferenceNumber);
+            refNumber = newReferenceNumber;
             if (!safeAreaSetInitially) {
                 SetSafeAreaOnContentContainer();
                 safeAreaSetInitially = true;
