@@ -239,10 +239,10 @@ namespace RiskAssessmentApp.ViewModels
                     // The matrix is kept in settings as JSON text, and blank text gives an empty
                     // list. With no settings row at all, MatrixList is left as it was, which is
                     // null on first load, so no status images are set.
-                    ObservableCollection<MatrixModel> getMatrix = !string.IsNullOrWhiteSpace(settings.Matrix) ? JsonConvert.DeserializeObject<ObservableCollection<MatrixModel>>(settings.Matrix) : null;
-                    if (getMatrix != null)
+                    ObservableCollection<MatrixModel> storedMatrix = !string.IsNullOrWhiteSpace(settings.Matrix) ? JsonConvert.DeserializeObject<ObservableCollection<MatrixModel>>(settings.Matrix) : null;
+                    if (storedMatrix != null)
                     {
-                        MatrixList = new ObservableCollection<MatrixModel>(getMatrix);
+                        MatrixList = new ObservableCollection<MatrixModel>(storedMatrix);
                     }
                     else
                     {
@@ -260,18 +260,18 @@ namespace RiskAssessmentApp.ViewModels
                 {
                     HazardListSource = new ObservableCollection<HazardMainModel>();
                 }
-                var getHazardDataResponse = await App.Database.GetHazardListing();
-                if (getHazardDataResponse != null)
+                var storedActivities = await App.Database.GetHazardListing();
+                if (storedActivities != null)
                 {
                     // Hazard rows are linked to the assessment through ReferenceId, which must
                     // equal the assessment Id.
-                    var data = getHazardDataResponse.Where(x => x.ReferenceId == RiskAssessmentModelData.Id);
-                    if (data != null)
+                    var assessmentActivities = storedActivities.Where(x => x.ReferenceId == RiskAssessmentModelData.Id);
+                    if (assessmentActivities != null)
                     {
-                        var tempMainData = data.ToList();
-                        if (tempMainData != null && tempMainData.Count > 0)
+                        var activities = assessmentActivities.ToList();
+                        if (activities != null && activities.Count > 0)
                         {
-                            foreach (var item in tempMainData)
+                            foreach (var item in activities)
                             {
                                 var mainItem = new HazardMainModel();
                                 mainItem.MainId = item.MainId;
@@ -279,17 +279,17 @@ namespace RiskAssessmentApp.ViewModels
                                 mainItem.ReferenceId = item.ReferenceId;
                                 mainItem.ActivityName = item.ActivityName;
                                 mainItem.TemplateActivityId = item.TemplateActivityId;
-                                var tempChildData = string.IsNullOrEmpty(item.HazardJsonList) ? null : JsonConvert.DeserializeObject<List<HazardListModel>>(item.HazardJsonList);
-                                if (tempChildData != null && tempChildData.Count > 0)
+                                var storedHazards = string.IsNullOrEmpty(item.HazardJsonList) ? null : JsonConvert.DeserializeObject<List<HazardListModel>>(item.HazardJsonList);
+                                if (storedHazards != null && storedHazards.Count > 0)
                                 {
-                                    var tempRecord = mainItem.HazardList = new ObservableCollection<HazardListModel>();
-                                    foreach (var subitem in tempChildData)
+                                    var hazards = mainItem.HazardList = new ObservableCollection<HazardListModel>();
+                                    foreach (var subitem in storedHazards)
                                     {
                                         if (MatrixList != null && MatrixList.Count > 0)
                                         {
-                                            var getImageName = MatrixList.Where(a => a.likelihoodValue == subitem.CLikelyHoodOptionValue && a.severityValue == subitem.CSaverityOptionValue).FirstOrDefault();
-                                            if (getImageName != null)
-                                                subitem.StatusImage = subitem.StatusImageName = await HazardStatusImage(getImageName.scoreValue);
+                                            var matrixCell = MatrixList.Where(a => a.likelihoodValue == subitem.CLikelyHoodOptionValue && a.severityValue == subitem.CSaverityOptionValue).FirstOrDefault();
+                                            if (matrixCell != null)
+                                                subitem.StatusImage = subitem.StatusImageName = await HazardStatusImage(matrixCell.scoreValue);
                                         }
                                         subitem.Status = await GetStatusOfHazard(subitem);
                                         foreach (var action in subitem.HazardActionList ?? new ObservableCollection<HazardActionModel>())
@@ -305,7 +305,7 @@ namespace RiskAssessmentApp.ViewModels
                                         // and media lists become empty collections. The upload
                                         // loop walks HazardMediaList without a null check and
                                         // relies on this.
-                                        tempRecord.Add(new HazardListModel
+                                        hazards.Add(new HazardListModel
                                         {
                                             HazardActionList = subitem.HazardActionList == null ? new ObservableCollection<HazardActionModel>() : subitem.HazardActionList,
                                             Status = subitem.Status,
@@ -328,7 +328,7 @@ namespace RiskAssessmentApp.ViewModels
                                             HazardTypeOptionValue = subitem.HazardTypeOptionValue
                                         });
                                     }
-                                    mainItem.HazardList = tempRecord;
+                                    mainItem.HazardList = hazards;
                                 }
                                 else
                                 {
@@ -389,20 +389,20 @@ namespace RiskAssessmentApp.ViewModels
         {
             try
             {
-                var getResultsetResponse = await App.Database.GetRiskAssessment();
-                if (getResultsetResponse != null)
+                var storedAssessments = await App.Database.GetRiskAssessment();
+                if (storedAssessments != null)
                 {
-                    var getLocalData = getResultsetResponse.Where(x => x.Id == RiskAssessmentModelData.Id);
-                    if (getLocalData != null && getLocalData.ToList().Count > 0)
+                    var matchingAssessments = storedAssessments.Where(x => x.Id == RiskAssessmentModelData.Id);
+                    if (matchingAssessments != null && matchingAssessments.ToList().Count > 0)
                     {
-                        var getCurrentAssessment = getLocalData.FirstOrDefault();
+                        var storedAssessment = matchingAssessments.FirstOrDefault();
 
                         CurrentAssessmentData = new RiskAssessmentModel();
-                        CurrentAssessmentData.AssessmentTitle = getCurrentAssessment.AssessmentTitle;
-                        CurrentAssessmentData.AssessmentDescription = getCurrentAssessment.AssessmentDescription;
-                        CurrentAssessmentData.AssessmentLocation = getCurrentAssessment.AssessmentLocation;
-                        CurrentAssessmentData.AssessorName = getCurrentAssessment.AssessorName;
-                        CurrentAssessmentData.AssessmentDate = getCurrentAssessment.AssessmentDate;
+                        CurrentAssessmentData.AssessmentTitle = storedAssessment.AssessmentTitle;
+                        CurrentAssessmentData.AssessmentDescription = storedAssessment.AssessmentDescription;
+                        CurrentAssessmentData.AssessmentLocation = storedAssessment.AssessmentLocation;
+                        CurrentAssessmentData.AssessorName = storedAssessment.AssessorName;
+                        CurrentAssessmentData.AssessmentDate = storedAssessment.AssessmentDate;
                         // InternalReference comes from the model passed in, not from the stored
                         // record. The page must contain a StackLayout named internalReference,
                         // since FindByName returns null otherwise.
@@ -412,39 +412,36 @@ namespace RiskAssessmentApp.ViewModels
                             var internalReference = m_View.FindByName<StackLayout>("internalReference");
                             internalReference.IsVisible = true;
                         }
-                        CurrentAssessmentData.IsPrivateassessmentChecked = getCurrentAssessment.IsPrivateassessmentChecked;
-                        CurrentAssessmentData.IsOnOffAssessmentChecked = getCurrentAssessment.IsOnOffAssessmentChecked;
-                        CurrentAssessmentData.IsSignOffUserChecked = getCurrentAssessment.IsSignOffUserChecked;
-                        CurrentAssessmentData.ReviewedBy = getCurrentAssessment.ReviewedBy;
-                        if (!string.IsNullOrEmpty(getCurrentAssessment.ReviewedDate))
+                        CurrentAssessmentData.IsPrivateassessmentChecked = storedAssessment.IsPrivateassessmentChecked;
+                        CurrentAssessmentData.IsOnOffAssessmentChecked = storedAssessment.IsOnOffAssessmentChecked;
+                        CurrentAssessmentData.IsSignOffUserChecked = storedAssessment.IsSignOffUserChecked;
+                        CurrentAssessmentData.ReviewedBy = storedAssessment.ReviewedBy;
+                        if (!string.IsNullOrEmpty(storedAssessment.ReviewedDate))
                         {
                             // The stored form carries an offset, so ParseExact converts it to
                             // device local time before it is shown as dd/MM/yyyy. The displayed
                             // day therefore follows the device time zone.
-                            var tempReviewedDate = DateTime.ParseExact(getCurrentAssessment.ReviewedDate, "yyyy-MM-ddTHH:mm:ssK", CultureInfo.InvariantCulture).ToString("dd/MM/yyyy");
-                            CurrentAssessmentData.ReviewedDate = tempReviewedDate;
+                            CurrentAssessmentData.ReviewedDate = DateTime.ParseExact(storedAssessment.ReviewedDate, "yyyy-MM-ddTHH:mm:ssK", CultureInfo.InvariantCulture).ToString("dd/MM/yyyy");
                         }
                         else
                         {
-                            CurrentAssessmentData.ReviewedDate = getCurrentAssessment.ReviewedDate;
+                            CurrentAssessmentData.ReviewedDate = storedAssessment.ReviewedDate;
                         }
 
-                        CurrentAssessmentData.SignedBy = getCurrentAssessment.SignedBy;
-                        if (!string.IsNullOrEmpty(getCurrentAssessment.SignedDate))
+                        CurrentAssessmentData.SignedBy = storedAssessment.SignedBy;
+                        if (!string.IsNullOrEmpty(storedAssessment.SignedDate))
                         {
-                            var tempSignedDate = DateTime.ParseExact(getCurrentAssessment.SignedDate, "yyyy-MM-ddTHH:mm:ssK", CultureInfo.InvariantCulture).ToString("dd/MM/yyyy");
-                            CurrentAssessmentData.SignedDate = tempSignedDate;
+                            CurrentAssessmentData.SignedDate = DateTime.ParseExact(storedAssessment.SignedDate, "yyyy-MM-ddTHH:mm:ssK", CultureInfo.InvariantCulture).ToString("dd/MM/yyyy");
                         }
                         else
                         {
-                            CurrentAssessmentData.SignedDate = getCurrentAssessment.SignedDate;
+                            CurrentAssessmentData.SignedDate = storedAssessment.SignedDate;
                         }
 
                         //Persons Affected Response mapping
-                        if (getCurrentAssessment.PersonAffected != null)
+                        if (storedAssessment.PersonAffected != null)
                         {
-                            var deserializeResponse = JsonConvert.DeserializeObject<List<PersonsAffectedModel>>(getCurrentAssessment.PersonAffected);
-                            TempData = new ObservableCollection<PersonsAffectedModel>(deserializeResponse);
+                            TempData = new ObservableCollection<PersonsAffectedModel>(JsonConvert.DeserializeObject<List<PersonsAffectedModel>>(storedAssessment.PersonAffected));
 
                             SettingsData = await App.Database.GetAppSettingsAsync();
 
@@ -515,9 +512,9 @@ namespace RiskAssessmentApp.ViewModels
                         }
 
                         //Private Assessment
-                        if (!string.IsNullOrEmpty(getCurrentAssessment.PrivateAssessmentData))
+                        if (!string.IsNullOrEmpty(storedAssessment.PrivateAssessmentData))
                         {
-                            var privateAssessmentDataResponse = JsonConvert.DeserializeObject<List<PrivateAssessmentModel>>(getCurrentAssessment.PrivateAssessmentData);
+                            var privateAssessmentDataResponse = JsonConvert.DeserializeObject<List<PrivateAssessmentModel>>(storedAssessment.PrivateAssessmentData);
                             if (privateAssessmentDataResponse != null && privateAssessmentDataResponse.Count > 0)
                             {
                                 privateAssessmentData = new ObservableCollection<PrivateAssessmentModel>(privateAssessmentDataResponse);
@@ -540,9 +537,9 @@ namespace RiskAssessmentApp.ViewModels
                         // The dd/MM/yyyy display dates are copied onto the stored record, which
                         // then replaces the display copy as CurrentAssessmentData. This object is
                         // not written back to the database here.
-                        getCurrentAssessment.ReviewedDate = currentAssessmentData.ReviewedDate;
-                        getCurrentAssessment.SignedDate = currentAssessmentData.SignedDate;
-                        // The review grid shows when any of the private, on/off or sign-off
+                        storedAssessment.ReviewedDate = currentAssessmentData.ReviewedDate;
+                        storedAssessment.SignedDate = currentAssessmentData.SignedDate;
+                        // The review grid shows when any of the private, one-off or sign-off
                         // options is set.
                         if (CurrentAssessmentData.IsPrivateassessmentChecked || CurrentAssessmentData.IsOnOffAssessmentChecked || CurrentAssessmentData.IsSignOffUserChecked)
                         {
@@ -552,7 +549,7 @@ namespace RiskAssessmentApp.ViewModels
                         {
                             IsReviewGridVisible = false;
                         }
-                        CurrentAssessmentData = getCurrentAssessment;
+                        CurrentAssessmentData = storedAssessment;
                     }
                 }
             }
