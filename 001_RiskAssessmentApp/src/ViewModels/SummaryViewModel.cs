@@ -672,8 +672,8 @@ namespace RiskAssessmentApp.ViewModels
                                 // form, or ParseExact throws FormatException. Parsing a value that
                                 // carries an offset yields device local time, so the server
                                 // receives local wall-clock time with the offset dropped.
-                                var tempSignedDate = DateTime.ParseExact(RiskAssessmentModelData.ReviewedDate, "yyyy-MM-ddTHH:mm:ssK", CultureInfo.InvariantCulture).ToString("yyyy-MM-ddTHH:mm:ss");
-                                submitRequestModel.ReviewDate = DateTime.ParseExact(tempSignedDate, "yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
+                                var reviewDateText = DateTime.ParseExact(RiskAssessmentModelData.ReviewedDate, "yyyy-MM-ddTHH:mm:ssK", CultureInfo.InvariantCulture).ToString("yyyy-MM-ddTHH:mm:ss");
+                                submitRequestModel.ReviewDate = DateTime.ParseExact(reviewDateText, "yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
                             }
                             else
                             {
@@ -684,8 +684,8 @@ namespace RiskAssessmentApp.ViewModels
                             {
                                 // This is the same conversion as the review date: the stored
                                 // offset form goes in and local time without an offset comes out.
-                                var tempSignedDate = DateTime.ParseExact(RiskAssessmentModelData.SignedDate, "yyyy-MM-ddTHH:mm:ssK", CultureInfo.InvariantCulture).ToString("yyyy-MM-ddTHH:mm:ss");
-                                submitRequestModel.SignOffDate = DateTime.ParseExact(tempSignedDate, "yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
+                                var signOffDateText = DateTime.ParseExact(RiskAssessmentModelData.SignedDate, "yyyy-MM-ddTHH:mm:ssK", CultureInfo.InvariantCulture).ToString("yyyy-MM-ddTHH:mm:ss");
+                                submitRequestModel.SignOffDate = DateTime.ParseExact(signOffDateText, "yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
                             }
                             else
                             {
@@ -790,9 +790,8 @@ namespace RiskAssessmentApp.ViewModels
                                     }
                                 }
 
-                                var getSelectedPersonsList = RiskAssessmentModelData.PersonAffected;
-                                var deserializeResponse = JsonConvert.DeserializeObject<List<PersonsAffectedModel>>(getSelectedPersonsList);
-                                foreach (var item in deserializeResponse)
+                                var personsAffectedList = JsonConvert.DeserializeObject<List<PersonsAffectedModel>>(RiskAssessmentModelData.PersonAffected);
+                                foreach (var item in personsAffectedList)
                                 {
                                     // With "n", only options whose count is above zero are sent,
                                     // each with its count. With "y", every option is sent, with
@@ -805,10 +804,10 @@ namespace RiskAssessmentApp.ViewModels
                                             if (submitRequestModel.PersonsAffected == null)
                                                 submitRequestModel.PersonsAffected = new List<PersonsAffected>();
 
-                                            PersonsAffected subItem = new PersonsAffected();
-                                            subItem.OptionValue = item.optionValue;
-                                            subItem.OptionCount = item.optionValueCount;
-                                            submitRequestModel.PersonsAffected.Add(subItem);
+                                            PersonsAffected personAffected = new PersonsAffected();
+                                            personAffected.OptionValue = item.optionValue;
+                                            personAffected.OptionCount = item.optionValueCount;
+                                            submitRequestModel.PersonsAffected.Add(personAffected);
                                         }
                                     }
                                     else if (SettingsData.PersonsAffectedAsCheckbox.ToLower() == "y")
@@ -816,10 +815,10 @@ namespace RiskAssessmentApp.ViewModels
                                         if (submitRequestModel.PersonsAffected == null)
                                             submitRequestModel.PersonsAffected = new List<PersonsAffected>();
 
-                                        PersonsAffected subItem = new PersonsAffected();
-                                        subItem.OptionValue = item.optionValue;
-                                        subItem.OptionCount = item.IsChecked ? 1 : 0;
-                                        submitRequestModel.PersonsAffected.Add(subItem);
+                                        PersonsAffected personAffected = new PersonsAffected();
+                                        personAffected.OptionValue = item.optionValue;
+                                        personAffected.OptionCount = item.IsChecked ? 1 : 0;
+                                        submitRequestModel.PersonsAffected.Add(personAffected);
                                     }
                                 }
                             }
@@ -829,68 +828,68 @@ namespace RiskAssessmentApp.ViewModels
                             }
 
                             //Post Activities List
-                            List<HazardRequestModel> tempHazardList = new List<HazardRequestModel>();
+                            List<HazardRequestModel> hazardRequests = new List<HazardRequestModel>();
                             List<Activity> activityList = new List<Activity>();
-                            int attachementCount = 0;
+                            int attachmentCount = 0;
                             foreach (var item in HazardListSource.ToList())
                             {
-                                Activity subItem = new Activity();
+                                Activity activity = new Activity();
                                 // TemplateActivityId takes precedence. An activity without one and
                                 // with a blank name gets id 0 and is left out of Activities, but
                                 // its hazard entry is still sent with ActivityId 0.
                                 if (item.TemplateActivityId.HasValue)
                                 {
-                                    subItem.ActivityId = item.TemplateActivityId.Value;
+                                    activity.ActivityId = item.TemplateActivityId.Value;
                                 }
                                 else if (string.IsNullOrWhiteSpace(item.ActivityName))
                                 {
-                                    subItem.ActivityId = 0;
+                                    activity.ActivityId = 0;
                                 }
                                 else
                                 {
-                                    subItem.ActivityId = item.ActivityId;
+                                    activity.ActivityId = item.ActivityId;
                                 }
-                                subItem.ActivityTitle = item.ActivityName;
-                                if (subItem.ActivityId != 0)
+                                activity.ActivityTitle = item.ActivityName;
+                                if (activity.ActivityId != 0)
                                 {
-                                    activityList.Add(subItem);
+                                    activityList.Add(activity);
                                 }
-                                foreach (var insideItem in item.HazardList)
+                                foreach (var hazard in item.HazardList)
                                 {
-                                    HazardRequestModel mainItem = new HazardRequestModel();
-                                    mainItem.HazardID = insideItem.SubId.ToString();
+                                    HazardRequestModel hazardRequest = new HazardRequestModel();
+                                    hazardRequest.HazardID = hazard.SubId.ToString();
                                     if (item.TemplateActivityId.HasValue)
                                     {
-                                        mainItem.ActivityId = item.TemplateActivityId.Value;
+                                        hazardRequest.ActivityId = item.TemplateActivityId.Value;
                                     }
                                     else if (string.IsNullOrWhiteSpace(item.ActivityName))
                                     {
-                                        mainItem.ActivityId = 0;
+                                        hazardRequest.ActivityId = 0;
                                     }
                                     else
                                     {
-                                        mainItem.ActivityId = item.ActivityId;
+                                        hazardRequest.ActivityId = item.ActivityId;
                                     }
-                                    mainItem.CurrentControls = insideItem.ControlMeasure;
-                                    mainItem.CurrentLikelihood = insideItem.CLikelyHoodOptionValue;
-                                    mainItem.CurrentSeverity = insideItem.CSaverityOptionValue;
-                                    mainItem.Description = insideItem.subtitle;
-                                    mainItem.HazardType = insideItem.HazardTypeOptionValue;
-                                    mainItem.PotentialLikelihood = insideItem.PLikelyHoodOptionValue;
-                                    mainItem.PotentialSeverity = insideItem.PSaverityOptionValue;
-                                    mainItem.RemedialActions = new List<RemedialAction>();
-                                    foreach (var actionItem in insideItem.HazardActionList)
+                                    hazardRequest.CurrentControls = hazard.ControlMeasure;
+                                    hazardRequest.CurrentLikelihood = hazard.CLikelyHoodOptionValue;
+                                    hazardRequest.CurrentSeverity = hazard.CSaverityOptionValue;
+                                    hazardRequest.Description = hazard.subtitle;
+                                    hazardRequest.HazardType = hazard.HazardTypeOptionValue;
+                                    hazardRequest.PotentialLikelihood = hazard.PLikelyHoodOptionValue;
+                                    hazardRequest.PotentialSeverity = hazard.PSaverityOptionValue;
+                                    hazardRequest.RemedialActions = new List<RemedialAction>();
+                                    foreach (var actionItem in hazard.HazardActionList)
                                     {
-                                        mainItem.RemedialActions.Add(new RemedialAction { ActionText = actionItem.HazardAction, DueDate = actionItem.HazardDueDate, IssuedTo = actionItem.HazardPerson });
+                                        hazardRequest.RemedialActions.Add(new RemedialAction { ActionText = actionItem.HazardAction, DueDate = actionItem.HazardDueDate, IssuedTo = actionItem.HazardPerson });
                                     }
                                     // This counts every media item of every hazard, whatever its
                                     // type or upload state.
-                                    if (insideItem.HazardMediaList != null)
-                                        attachementCount = attachementCount + insideItem.HazardMediaList.Count;
-                                    tempHazardList.Add(mainItem);
+                                    if (hazard.HazardMediaList != null)
+                                        attachmentCount = attachmentCount + hazard.HazardMediaList.Count;
+                                    hazardRequests.Add(hazardRequest);
                                 }
                             }
-                            submitRequestModel.Hazards = new List<HazardRequestModel>(tempHazardList);
+                            submitRequestModel.Hazards = new List<HazardRequestModel>(hazardRequests);
 
                             if (activityList != null && activityList.Any(x => x.ActivityId != 0))
                             {
@@ -902,7 +901,7 @@ namespace RiskAssessmentApp.ViewModels
                             }
 
 
-                            submitRequestModel.AttachmentCount = attachementCount;
+                            submitRequestModel.AttachmentCount = attachmentCount;
                             var submitResult = await UserManager.Instance.SubmitAssessment(submitRequestModel, cts.Token);
                             if (submitResult.response != null && submitResult.response.IsSuccess == true)
                             {
@@ -914,11 +913,11 @@ namespace RiskAssessmentApp.ViewModels
                                     foreach (var item in HazardListSource)
                                     {
                                         //Post second API
-                                        foreach (var insideHazard in item.HazardList)
+                                        foreach (var hazard in item.HazardList)
                                         {
                                             // HazardMediaList is not null here because the load
                                             // replaced null lists with empty collections.
-                                            foreach (var attachment in insideHazard.HazardMediaList)
+                                            foreach (var attachment in hazard.HazardMediaList)
                                             {
                                                 var currentMedia = attachment.UploadedFileType;
                                                 // Only photos not yet marked uploaded are sent;
@@ -930,7 +929,7 @@ namespace RiskAssessmentApp.ViewModels
                                                     // Each photo is tied to the reference returned by
                                                     // the submit and to its hazard's SubId.
                                                     attachmentRequestModel.AssessmentReference = submitResult.response?.newAssessmentRef ?? string.Empty;
-                                                    attachmentRequestModel.HazardId = insideHazard.SubId.ToString();
+                                                    attachmentRequestModel.HazardId = hazard.SubId.ToString();
                                                     attachmentRequestModel.AttachmentTitle = attachment.UploadedFileName;
                                                     attachmentRequestModel.AttachmentType = attachment.UploadedFileType;
                                                     attachmentRequestModel.AttachmentFile = attachment.UploadedFileData;
@@ -966,16 +965,15 @@ namespace RiskAssessmentApp.ViewModels
                                         // persists the IsUploaded flags. The photo filter above
                                         // relies on those flags to skip photos already sent on a
                                         // later submit.
-                                        var getCompleteData = JsonConvert.SerializeObject(item.HazardList);
-                                        item.HazardJsonList = getCompleteData;
+                                        item.HazardJsonList = JsonConvert.SerializeObject(item.HazardList);
                                         await App.Database.UpdateHazardListing(item);
                                     }
                                     // The submit count goes to the user whose AccountId matches
                                     // the AccountID kept in application properties.
                                     if (Xamarin.Forms.Application.Current.Properties.ContainsKey("AccountID"))
                                     {
-                                        string AccountID = Xamarin.Forms.Application.Current.Properties["AccountID"].ToString();
-                                        var currentUser = userList.Where(x => x.AccountId == AccountID).FirstOrDefault();
+                                        string accountId = Xamarin.Forms.Application.Current.Properties["AccountID"].ToString();
+                                        var currentUser = userList.Where(x => x.AccountId == accountId).FirstOrDefault();
                                         if (currentUser != null)
                                         {
                                             currentUser.SubmitAssessmnetCount = currentUser.SubmitAssessmnetCount + 1;
