@@ -31,17 +31,17 @@ namespace RiskAssessmentApp.ViewModels
             IsIncidentNotCompleted = true;
         }
 
-        ObservableCollection<TemplateManagerResponseModel> tempData;
-        public ObservableCollection<TemplateManagerResponseModel> TempData
+        ObservableCollection<TemplateManagerResponseModel> templates;
+        public ObservableCollection<TemplateManagerResponseModel> Templates
         {
             get
             {
-                return tempData;
+                return templates;
             }
             set
             {
-                tempData = value;
-                OnPropertyChanged(nameof(TempData));
+                templates = value;
+                OnPropertyChanged(nameof(Templates));
             }
         }
 
@@ -305,9 +305,9 @@ namespace RiskAssessmentApp.ViewModels
                         item.StatusImage = "Correct.png";
                     }
                 }
-                TempData = new ObservableCollection<TemplateManagerResponseModel>(templates);
-                m_View.FindByName<Label>("templateData").IsVisible = TempData.Count == 0;
-                m_View.FindByName<ListView>("templateList").IsVisible = TempData.Count > 0;
+                Templates = new ObservableCollection<TemplateManagerResponseModel>(templates);
+                m_View.FindByName<Label>("templateData").IsVisible = Templates.Count == 0;
+                m_View.FindByName<ListView>("templateList").IsVisible = Templates.Count > 0;
                 ReadMoreTextMethod();
                 UserDialogs.Instance.HideLoading();
             }
@@ -324,12 +324,12 @@ namespace RiskAssessmentApp.ViewModels
         /// </summary>
         public void ReadMoreTextMethod()
         {
-            if (TempData == null)
+            if (Templates == null)
             {
                 return;
             }
             int length = DescriptionLength();
-            foreach (var item in TempData)
+            foreach (var item in Templates)
             {
                 ShortenDescription(item, length);
             }
