@@ -18,14 +18,14 @@ namespace RiskAssessmentApp.ViewModels
 {
     public class PersonsAffectedViewModel : BaseViewModel
     {
-        private ObservableCollection<PersonsAffectedModel> actualData = new ObservableCollection<PersonsAffectedModel>();
-        private ObservableCollection<PersonsAffectedModel> tempData;
+        private ObservableCollection<PersonsAffectedModel> personsAffectedList = new ObservableCollection<PersonsAffectedModel>();
+        private ObservableCollection<PersonsAffectedModel> allPersonsAffected;
         public RiskAssessmentModel RiskAssessmentModelData { get; set; }
         private bool switchOnOff;
         private Color switchThumbColor;
         private int currentPage;
         private int totalPages;
-        private int listViewHeight;
+        private int personsAffectedListHeight;
 
         public PersonsAffectedViewModel(ContentPage view, RiskAssessmentModel selectedData) : base(view)
         {
@@ -85,7 +85,7 @@ namespace RiskAssessmentApp.ViewModels
 
                             }
                             UserDialogs.Instance.HideLoading();
-                            TempData = new ObservableCollection<PersonsAffectedModel>(persons.OrderBy(x => x.optionTitle));
+                            AllPersonsAffected = new ObservableCollection<PersonsAffectedModel>(persons.OrderBy(x => x.optionTitle));
                         }
                         else
                         {
@@ -105,12 +105,12 @@ namespace RiskAssessmentApp.ViewModels
                     await AddStaticList();
                 }
                 UserDialogs.Instance.HideLoading();
-                if (TempData == null)
+                if (AllPersonsAffected == null)
                 {
-                    TempData = new ObservableCollection<PersonsAffectedModel>();
+                    AllPersonsAffected = new ObservableCollection<PersonsAffectedModel>();
                 }
-                ActualData = TempData;
-                ListViewHeight = TempData.Count * 45 + TempData.Count * 15;
+                PersonsAffectedList = AllPersonsAffected;
+                PersonsAffectedListHeight = AllPersonsAffected.Count * 45 + AllPersonsAffected.Count * 15;
                 UserDialogs.Instance.HideLoading();
             }
             catch (Exception ex)
@@ -142,7 +142,7 @@ namespace RiskAssessmentApp.ViewModels
                             person.IsSwitch = false;
                         }
                     }
-                    TempData = new ObservableCollection<PersonsAffectedModel>(persons.OrderBy(x => x.optionTitle));
+                    AllPersonsAffected = new ObservableCollection<PersonsAffectedModel>(persons.OrderBy(x => x.optionTitle));
                     return;
                 }
                 else
@@ -276,9 +276,9 @@ namespace RiskAssessmentApp.ViewModels
                             }
                         }
                     }
-                    var atLeastOneSwitch = ActualData.Where(x => x.IsSwitch && x.IsChecked).FirstOrDefault();
+                    var atLeastOneSwitch = PersonsAffectedList.Where(x => x.IsSwitch && x.IsChecked).FirstOrDefault();
 
-                    foreach (PersonsAffectedModel data in ActualData)
+                    foreach (PersonsAffectedModel data in PersonsAffectedList)
                     {
                         if (!IsInteger(data.optionValueCount.ToString()) || data.optionValueCount > 9999)
                         {
@@ -290,7 +290,7 @@ namespace RiskAssessmentApp.ViewModels
                             }
                         }
                     }
-                    var atLeastOneNumber = ActualData.Where(x => x.IsNumeric && x.optionValueCount > 0).FirstOrDefault();
+                    var atLeastOneNumber = PersonsAffectedList.Where(x => x.IsNumeric && x.optionValueCount > 0).FirstOrDefault();
 
                     if (atLeastOneSwitch == null && atLeastOneNumber == null)
                     {
@@ -298,7 +298,7 @@ namespace RiskAssessmentApp.ViewModels
                         UserDialogs.Instance.Alert("Please provide at least one person type", "Required", "OK");
                         return;
                     }
-                    RiskAssessmentModelData.PersonAffected = JsonConvert.SerializeObject(ActualData);
+                    RiskAssessmentModelData.PersonAffected = JsonConvert.SerializeObject(PersonsAffectedList);
                     if (RiskAssessmentModelData.IsEditMode)
                     {
                         await App.Database.UpdateRiskAssessment(RiskAssessmentModelData);
@@ -347,23 +347,23 @@ namespace RiskAssessmentApp.ViewModels
 
         #region Properties
 
-        public ObservableCollection<PersonsAffectedModel> ActualData
+        public ObservableCollection<PersonsAffectedModel> PersonsAffectedList
         {
-            get { return actualData; }
+            get { return personsAffectedList; }
             set
             {
-                actualData = value;
-                OnPropertyChanged(nameof(ActualData));
+                personsAffectedList = value;
+                OnPropertyChanged(nameof(PersonsAffectedList));
             }
         }
 
-        public ObservableCollection<PersonsAffectedModel> TempData
+        public ObservableCollection<PersonsAffectedModel> AllPersonsAffected
         {
-            get { return tempData; }
+            get { return allPersonsAffected; }
             set
             {
-                tempData = value;
-                OnPropertyChanged(nameof(TempData));
+                allPersonsAffected = value;
+                OnPropertyChanged(nameof(AllPersonsAffected));
             }
         }
 
@@ -414,13 +414,13 @@ namespace RiskAssessmentApp.ViewModels
             }
         }
 
-        public int ListViewHeight
+        public int PersonsAffectedListHeight
         {
-            get { return listViewHeight; }
+            get { return personsAffectedListHeight; }
             set
             {
-                listViewHeight = value;
-                OnPropertyChanged(nameof(ListViewHeight));
+                personsAffectedListHeight = value;
+                OnPropertyChanged(nameof(PersonsAffectedListHeight));
             }
         }
 

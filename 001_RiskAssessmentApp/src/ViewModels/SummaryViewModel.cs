@@ -63,55 +63,55 @@ namespace RiskAssessmentApp.ViewModels
                 this.RaisePropertyChanged(() => CurrentAssessmentData);
             }
         }
-        private ObservableCollection<PersonsAffectedModel> actualData = new ObservableCollection<PersonsAffectedModel>();
+        private ObservableCollection<PersonsAffectedModel> personsAffectedList = new ObservableCollection<PersonsAffectedModel>();
         /// <summary>
-        /// Holds only the selected people shown on the page. It is filled from TempData and never
+        /// Holds only the selected people shown on the page. It is filled from AllPersonsAffected and never
         /// cleared here.
         /// </summary>
-        public ObservableCollection<PersonsAffectedModel> ActualData
+        public ObservableCollection<PersonsAffectedModel> PersonsAffectedList
         {
             get
             {
-                return actualData;
+                return personsAffectedList;
             }
             set
             {
-                actualData = value;
-                OnPropertyChanged("ActualData");
+                personsAffectedList = value;
+                OnPropertyChanged("PersonsAffectedList");
             }
         }
 
-        private ObservableCollection<PersonsAffectedModel> tempData;
+        private ObservableCollection<PersonsAffectedModel> allPersonsAffected;
         /// <summary>
         /// Holds every people-affected entry of the stored assessment, selected or not.
         /// </summary>
-        public ObservableCollection<PersonsAffectedModel> TempData
+        public ObservableCollection<PersonsAffectedModel> AllPersonsAffected
         {
             get
             {
-                return tempData;
+                return allPersonsAffected;
             }
             set
             {
-                tempData = value;
-                OnPropertyChanged("TempData");
+                allPersonsAffected = value;
+                OnPropertyChanged("AllPersonsAffected");
             }
         }
 
-        private int listViewHeight;
+        private int personsAffectedListHeight;
         /// <summary>
         /// Height of the people list, 60 per selected person.
         /// </summary>
-        public int ListViewHeight
+        public int PersonsAffectedListHeight
         {
             get
             {
-                return listViewHeight;
+                return personsAffectedListHeight;
             }
             set
             {
-                listViewHeight = value;
-                OnPropertyChanged("ListViewHeight");
+                personsAffectedListHeight = value;
+                OnPropertyChanged("PersonsAffectedListHeight");
             }
         }
 
@@ -441,7 +441,7 @@ namespace RiskAssessmentApp.ViewModels
                         //Persons Affected Response mapping
                         if (storedAssessment.PersonAffected != null)
                         {
-                            TempData = new ObservableCollection<PersonsAffectedModel>(JsonConvert.DeserializeObject<List<PersonsAffectedModel>>(storedAssessment.PersonAffected));
+                            AllPersonsAffected = new ObservableCollection<PersonsAffectedModel>(JsonConvert.DeserializeObject<List<PersonsAffectedModel>>(storedAssessment.PersonAffected));
 
                             SettingsData = await App.Database.GetAppSettingsAsync();
 
@@ -481,9 +481,9 @@ namespace RiskAssessmentApp.ViewModels
                                 }
                             }
 
-                            if (TempData.Count > 0)
+                            if (AllPersonsAffected.Count > 0)
                             {
-                                foreach (var item in TempData)
+                                foreach (var item in AllPersonsAffected)
                                 {
                                     // Any case of y or n selects the mode, and any other value
                                     // leaves both flags as deserialized, as does a missing
@@ -502,13 +502,13 @@ namespace RiskAssessmentApp.ViewModels
                                     // checked switch or a numeric row with a count above zero.
                                     if (item.IsSwitch && item.IsChecked || (item.IsNumeric && item.optionValueCount > 0))
                                     {
-                                        ActualData.Add(item);
+                                        PersonsAffectedList.Add(item);
                                     }
                                 }
                             }
 
                             //Above lines used to find is there any selected item if selected it will display
-                            ListViewHeight = ActualData.Count * 45 + ActualData.Count * 15;
+                            PersonsAffectedListHeight = PersonsAffectedList.Count * 45 + PersonsAffectedList.Count * 15;
                         }
 
                         //Private Assessment
