@@ -39,7 +39,7 @@ namespace RiskAssessmentApp.Views {
     }
     private void SetSafeAreaOnContentContainer() {
       try {
-        if (Device.RuntimePlatform == "iOS") {
+        if (Device.RuntimePlatform == Device.iOS) {
           Thickness safeAreaInsets = Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.SafeAreaInsets(On<Xamarin.Forms.PlatformConfiguration.iOS>());
           safeAreaInsets.Top +=20;
           Content.Margin = safeAreaInsets;

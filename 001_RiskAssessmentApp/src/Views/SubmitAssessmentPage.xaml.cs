@@ -38,7 +38,7 @@ namespace RiskAssessmentApp.Views {
         /// </summary>
         void SetSafeAreaOnContentContainer() {
             try {
-                if (Device.RuntimePlatform == "iOS") {
+                if (Device.RuntimePlatform == Device.iOS) {
                     var safeAreaInsets = Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.SafeAreaInsets(this.On<Xamarin.Forms.PlatformConfiguration.iOS>());
                     safeAreaInsets.Top += 20;
                     this.Content.Margin = safeAreaInsets;
