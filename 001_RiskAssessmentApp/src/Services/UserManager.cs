@@ -396,7 +396,7 @@ namespace RiskAssessmentApp.Services
         /// Status handling matches GetTemplate: server message on 400, ResponseError.error on other
         /// failures.
         /// </summary>
-        public async Task<(ServiceResponseHeader response1, SubmitAssessmentResponseModel response)>
+        public async Task<(ServiceResponseHeader responseHeader, SubmitAssessmentResponseModel response)>
         SubmitAssessment(SubmitAssessmentRequestModel request, CancellationToken cancellationToken)
         {
             ServiceResponseHeader serviceResponse = new ServiceResponseHeader();
@@ -458,7 +458,7 @@ namespace RiskAssessmentApp.Services
             return (serviceResponse, _returnValue);
         }
 
-        public async Task<(ServiceResponseHeader response1, AttachmentResponseModel response2)>
+        public async Task<(ServiceResponseHeader responseHeader, AttachmentResponseModel response)>
         SendImages(AttachmentRequestModel request, CancellationToken cancellationToken)
         {
             ServiceResponseHeader serviceResponse = new ServiceResponseHeader();

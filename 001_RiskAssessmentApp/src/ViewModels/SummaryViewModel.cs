@@ -936,13 +936,13 @@ namespace RiskAssessmentApp.ViewModels
 
                                                     var postAttachmentResponse = await UserManager.Instance.SendImages(attachmentRequestModel, cts.Token);
                                                     // An upload failure shows up either as an exception
-                                                    // on response1 or as IsSuccess false on response2.
+                                                    // on responseHeader or as IsSuccess false on response.
                                                     // Both hide the loading dialog before alerting, then
                                                     // stop.
-                                                    if (postAttachmentResponse.response1 != null && postAttachmentResponse.response1.ErrorException != null)
+                                                    if (postAttachmentResponse.responseHeader != null && postAttachmentResponse.responseHeader.ErrorException != null)
                                                     {
                                                         UserDialogs.Instance.HideLoading();
-                                                        await UserDialogs.Instance.AlertAsync(postAttachmentResponse.response1.ErrorException.Message, "Alert", "OK");
+                                                        await UserDialogs.Instance.AlertAsync(postAttachmentResponse.responseHeader.ErrorException.Message, "Alert", "OK");
                                                         // Returning here skips the remaining photos, the
                                                         // HazardJsonList write for this activity, the user
                                                         // counter and the local delete, so the assessment
@@ -951,7 +951,7 @@ namespace RiskAssessmentApp.ViewModels
                                                         // not resend those photos.
                                                         return;
                                                     }
-                                                    if (postAttachmentResponse.response2 != null && postAttachmentResponse.response2.IsSuccess == false)
+                                                    if (postAttachmentResponse.response != null && postAttachmentResponse.response.IsSuccess == false)
                                                     {
                                                         UserDialogs.Instance.HideLoading();
                                                         await UserDialogs.Instance.AlertAsync("Error in uploading attachment", "Alert", "OK");
@@ -993,10 +993,10 @@ namespace RiskAssessmentApp.ViewModels
                             }
                             else
                             {
-                                if (submitResult.response1 != null && submitResult.response1.ErrorException != null)
+                                if (submitResult.responseHeader != null && submitResult.responseHeader.ErrorException != null)
                                 {
                                     UserDialogs.Instance.HideLoading();
-                                    await m_View.DisplayAlert("Alert", submitResult.response1.ErrorException.Message, "OK");
+                                    await m_View.DisplayAlert("Alert", submitResult.responseHeader.ErrorException.Message, "OK");
                                     // The reference returned with a failed submit is kept on the
                                     // local record, so the next submit sends it as
                                     // AssessmentReference instead of an empty string. When the
