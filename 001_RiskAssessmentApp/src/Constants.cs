@@ -43,6 +43,6 @@ namespace RiskAssessmentApp
         public static readonly Regex NumberPattern = new Regex(@"^\d+$");
         public static string CreateAccountURL = "https://www.google.com/";
         public static string EmailIdCheck = "\\A(?:[a-z0-9!#$%&'*+/=?^_`{|}~-]+(?:\\.[a-z0-9!#$%&'*+/=?^_`{|}~-]+)*@(?:[a-z0-9](?:[a-z0-9-]*[a-z0-9])?\\.)+[a-z0-9](?:[a-z0-9-]*[a-z0-9])?)\\Z";
-        public static string dateFormat = "dd/MM/yyyy";
+        public static string DateFormat = "dd/MM/yyyy";
     }
 }

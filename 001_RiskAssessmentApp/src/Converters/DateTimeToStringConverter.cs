@@ -8,7 +8,7 @@ namespace RiskAssessmentApp.Converters
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return value is DateTime date ? date.ToString(Constants.dateFormat, CultureInfo.InvariantCulture) : string.Empty;
+            return value is DateTime date ? date.ToString(Constants.DateFormat, CultureInfo.InvariantCulture) : string.Empty;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

@@ -83,7 +83,7 @@ namespace RiskAssessmentApp.ViewModels
                     var data = result.FirstOrDefault();
                     Assessor = data.AssessorName;
                     InternalReference = data.InternalReference;
-                    AssessmentDate = data.AssessmentDate.ToString(Constants.dateFormat);
+                    AssessmentDate = data.AssessmentDate.ToString(Constants.DateFormat);
                     Date = data.AssessmentDate;
 
                     AssessmentLocation = data.AssessmentLocation;
@@ -101,7 +101,7 @@ namespace RiskAssessmentApp.ViewModels
         private void DatePicker_Unfocused(object sender, FocusEventArgs e)
         {
             DateTime dt = new DateTime(datePicker.Date.Year, datePicker.Date.Month, datePicker.Date.Day, DateTime.Now.Hour, DateTime.Now.Minute, DateTime.Now.Second);
-            AssessmentDate = dt.Date.ToString(Constants.dateFormat);
+            AssessmentDate = dt.Date.ToString(Constants.DateFormat);
             Date = dt;
         }
         private RiskAssessmentModel RiskAssessmentModelData { get; set; }

@@ -587,9 +587,9 @@ namespace RiskAssessmentApp.ViewModels
             HazardTypeList = new ObservableCollection<HazardTypesModel>();
             AddedDueDate = DateTime.Now.Date;
             DueDate = DateTime.Now.Date;
-            // AddedDueDateText is always written with Constants.dateFormat and the invariant
+            // AddedDueDateText is always written with Constants.DateFormat and the invariant
             // culture, the format GetLocalData parses back.
-            AddedDueDateText = DateTime.Now.Date.ToString(Constants.dateFormat, CultureInfo.InvariantCulture);
+            AddedDueDateText = DateTime.Now.Date.ToString(Constants.DateFormat, CultureInfo.InvariantCulture);
             RiskAssessmentModelData = new RiskAssessmentModel();
             if (selectedData != null)
             {
@@ -611,7 +611,7 @@ namespace RiskAssessmentApp.ViewModels
             // Keeps the picked calendar date and takes the time of day from the moment of unfocus.
             // The display text uses the date part only.
             DateTime selectedDate = new DateTime(datePicker.Date.Year, datePicker.Date.Month, datePicker.Date.Day, DateTime.Now.Hour, DateTime.Now.Minute, DateTime.Now.Second);
-            AddedDueDateText = selectedDate.Date.ToString(Constants.dateFormat, CultureInfo.InvariantCulture);
+            AddedDueDateText = selectedDate.Date.ToString(Constants.DateFormat, CultureInfo.InvariantCulture);
             AddedDueDate = selectedDate;
         }
 
@@ -623,7 +623,7 @@ namespace RiskAssessmentApp.ViewModels
         {
             DatePicker picker = sender as DatePicker;
             DateTime selectedDate = new DateTime(picker.Date.Year, picker.Date.Month, picker.Date.Day, DateTime.Now.Hour, DateTime.Now.Minute, DateTime.Now.Second);
-            HazardActionModelData.HazardDueDateText = selectedDate.Date.ToString(Constants.dateFormat, CultureInfo.InvariantCulture);
+            HazardActionModelData.HazardDueDateText = selectedDate.Date.ToString(Constants.DateFormat, CultureInfo.InvariantCulture);
             HazardActionModelData.HazardDueDate = selectedDate;
         }
 
@@ -774,10 +774,10 @@ namespace RiskAssessmentApp.ViewModels
                                     foreach (var hazardAction in subitem.HazardActionList ?? new ObservableCollection<HazardActionModel>())
                                     {
                                         // Due dates are persisted only as text and rebuilt here
-                                        // with the same Constants.dateFormat and invariant culture
+                                        // with the same Constants.DateFormat and invariant culture
                                         // used when they are written. A change to either side must
                                         // be made on both. An empty text becomes today's date.
-                                        hazardAction.HazardDueDate = string.IsNullOrEmpty(hazardAction.HazardDueDateText) ? DateTime.Now.Date : DateTime.ParseExact(hazardAction.HazardDueDateText, Constants.dateFormat, CultureInfo.InvariantCulture);
+                                        hazardAction.HazardDueDate = string.IsNullOrEmpty(hazardAction.HazardDueDateText) ? DateTime.Now.Date : DateTime.ParseExact(hazardAction.HazardDueDateText, Constants.DateFormat, CultureInfo.InvariantCulture);
                                     }
                                     // The list holds a copy of each stored hazard with null action
                                     // and media lists replaced by empty collections. Bindings can
@@ -939,7 +939,7 @@ namespace RiskAssessmentApp.ViewModels
             AddedAction = string.Empty;
             AddedPerson = string.Empty;
             AddedDueDate = DateTime.Now.Date;
-            AddedDueDateText = DateTime.Now.Date.ToString(Constants.dateFormat, CultureInfo.InvariantCulture);
+            AddedDueDateText = DateTime.Now.Date.ToString(Constants.DateFormat, CultureInfo.InvariantCulture);
         }
 
         #endregion Methods

@@ -295,11 +295,11 @@ namespace RiskAssessmentApp.ViewModels
                                         foreach (var action in subitem.HazardActionList ?? new ObservableCollection<HazardActionModel>())
                                         {
                                             // An empty due-date text becomes today at midnight. A
-                                            // non-empty text must match Constants.dateFormat
+                                            // non-empty text must match Constants.DateFormat
                                             // exactly; otherwise ParseExact throws, the outer
                                             // catch takes over, and hazards not yet added stay out
                                             // of the list.
-                                            action.HazardDueDate = string.IsNullOrEmpty(action.HazardDueDateText) ? DateTime.Now.Date : DateTime.ParseExact(action.HazardDueDateText, Constants.dateFormat, CultureInfo.InvariantCulture);
+                                            action.HazardDueDate = string.IsNullOrEmpty(action.HazardDueDateText) ? DateTime.Now.Date : DateTime.ParseExact(action.HazardDueDateText, Constants.DateFormat, CultureInfo.InvariantCulture);
                                         }
                                         // Each hazard is copied into a new model, and null action
                                         // and media lists become empty collections. The upload

@@ -441,7 +441,7 @@ namespace RiskAssessmentApp.ViewModels
                             HazardActionId = Guid.NewGuid(),
                             HazardAction = a.ActionText,
                             HazardPerson = a.IssuedTo,
-                            HazardDueDateText = a.DueDate.ToString(Constants.dateFormat, CultureInfo.InvariantCulture)
+                            HazardDueDateText = a.DueDate.ToString(Constants.DateFormat, CultureInfo.InvariantCulture)
                         }))
                     });
                 }
