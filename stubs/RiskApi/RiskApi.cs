@@ -1,6 +1,6 @@
 // Stand-in for the risk assessment web service (the "riskapi" base URL in Constants.BaseUrl):
 // login checks, app settings, templates, and the intake of submitted assessments and their images.
-// Written from the client in 001_RiskAssessmentApp/src/Services/UserManager.cs and its models.
+// Written from the client in RiskAssessmentApp/src/Services/UserManager.cs and its models.
 using System.Text.Json;
 using System.Text.Json.Nodes;
 
