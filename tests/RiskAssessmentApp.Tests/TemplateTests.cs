@@ -47,7 +47,7 @@ namespace RiskAssessmentApp.Tests
             Assert.Contains("[image IncompleteIcon.png] | Warehouse loading bay | Loading and unloading of deliveries at the bay.", text);
             Assert.Contains("... Read More", text);
             Assert.DoesNotContain("who work in the office", text);
-            screen.Tap("androidTemplateDescription");
+            screen.Tap("iOStemplateDescription");
             Assert.Contains("staff who work in the office. Read Less", screen.Text());
         }
 

@@ -124,7 +124,7 @@ namespace RiskAssessmentApp.Views.popup
 
             var actionDueDatePicker = new DatePicker
             {
-                StyleId = "actionDueDatePicker"
+                StyleId = "ActiondueDatePicker"
             };
 
             var dateGrid = new Grid
